@@ -1,0 +1,11 @@
+/*
+ * Names the two interface languages: English and Japanese.
+ */
+namespace CloverPitAllInOne.UI
+{
+    public enum ModLanguage
+    {
+        English,
+        Japanese
+    }
+}
