@@ -139,7 +139,7 @@ namespace UnityEngine
             PendingAction p = _pending;
             if (p == null || _recording || !GUI.enabled) return null;
             bool wanted = p.Kind == "click"
-                ? (kind == "button" || kind == "toggle") && text == p.Target
+                ? (kind == "button" || kind == "toggle") && text.TrimStart(' ', '▶') == p.Target
                 : kind == p.Kind && (p.Target == context || (kind == "field" && p.Target == value));
             if (!wanted || _seen++ != p.Occurrence) return null;
             _pending = null;
