@@ -102,9 +102,10 @@ public class GameplayMaster : MonoBehaviour
         return lastSpin = string.Join(" ", symbols) + " -> +" + earned;
     }
 
-    /// <summary>Ends the round; the last round before the deadline pays the debt from the deposit or ends the run.</summary>
+    /// <summary>Ends the round, if one is left; the last round before the deadline pays the debt from the deposit or ends the run.</summary>
     public string EndRound()
     {
+        if (GameplayData.RoundsLeftToDeadline() <= 0) return "no round left";
         GameplayData.RoundsLeftSet(GameplayData.RoundsLeftToDeadline() - 1);
         GameplayData.SpinsLeftSet(7);
         GameplayData.RoundEarnedCoinsSet(BigInteger.Zero);
@@ -152,12 +153,12 @@ public class GameplayMaster : MonoBehaviour
         ATMScript.instance?.UpdateStrings(true);
     }
 
-    /// <summary>The run's end: opens the ending area and returns the ending's frames.</summary>
+    /// <summary>The run's end after the final door: the door and lift frames, then free roaming in the ending area.</summary>
     public IEnumerator EndingCoroutine_Main()
     {
-        EndingFreeRoaming = true;
-        EndingAreaScript.Open();
         for (int i = 0; i < 20; i++) yield return null;
+        EndingAreaScript.Open();
+        EndingFreeRoaming = true;
     }
 }
 
