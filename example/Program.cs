@@ -11,7 +11,17 @@ using UnityEngine;
 
 BepInEx.Paths.ConfigPath = Path.Combine(Environment.CurrentDirectory, "BepInEx", "config");
 ManualLogSource.EchoToConsole = true;
-new GameObject("BepInEx_Manager").AddComponent<CloverPitAllInOne.Plugin>();
+// As the loader does, each plug-in in ./BepInEx/plugins starts before this one.
+var manager = new GameObject("BepInEx_Manager");
+string pluginsDir = Path.Combine(Environment.CurrentDirectory, "BepInEx", "plugins");
+foreach (string dll in Directory.Exists(pluginsDir) ? Directory.GetFiles(pluginsDir, "*.dll") : new string[0])
+{
+    foreach (Type t in System.Reflection.Assembly.LoadFrom(dll).GetTypes().Where(t => t.IsSubclassOf(typeof(BaseUnityPlugin)) && t.IsDefined(typeof(BepInPlugin), false)))
+    {
+        typeof(GameObject).GetMethod("AddComponent").MakeGenericMethod(t).Invoke(manager, null);
+    }
+}
+manager.AddComponent<CloverPitAllInOne.Plugin>();
 EngineHost.Frame();
 
 var commands = args.Length > 0 ? string.Join(" ", args).Split(';') : ReadLines();
@@ -71,6 +81,8 @@ static bool Run(string cmd, string rest)
         case "buy": Console.WriteLine(StoreCapsuleScript.BuyTry(int.Parse(rest))); break;
         case "deposit": GameplayMaster.Deposit(BigInteger.Parse(rest)); break;
         case "redbutton": Console.WriteLine("fired " + RedButtonScript.Press()); break;
+        case "ending": Ending(); break;
+        case "interest": GameplayData.InterestRateSet(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
         case "endround": Console.WriteLine(GameplayMaster.instance.EndRound()); break;
         case "lose": Console.WriteLine(GameplayMaster.instance.LoseRun()); break;
         case "highscore": PlatformMaster.PlayerHighscoreSet(long.Parse(rest)); Console.WriteLine("highscore " + PlatformMaster.Highscore); break;
@@ -78,7 +90,7 @@ static bool Run(string cmd, string rest)
         case "state": State(); break;
         case "log": foreach (string l in ManualLogSource.Lines) Console.WriteLine(l); break;
         case "quit": return false;
-        default: Console.WriteLine("commands: key K; click TEXT [#n]; type TARGET = VALUE; slide LABEL = V; frames N; wait S; controls; run; pick CARD; spin; restock; buy ID; deposit N; redbutton; endround; lose; highscore N; upload N; state; log; quit"); break;
+        default: Console.WriteLine("commands: key K; click TEXT [#n]; type TARGET = VALUE; slide LABEL = V; frames N; wait S; controls; run; pick CARD; spin; restock; buy ID; deposit N; redbutton; ending; interest N; endround; lose; highscore N; upload N; state; log; quit"); break;
     }
     return true;
 }
@@ -86,6 +98,15 @@ static bool Run(string cmd, string rest)
 static void Report()
 {
     if (!EngineHost.LastActionMatched) Console.WriteLine("no enabled control matched");
+}
+
+// The game's part after the final door: it starts the ending coroutine and resumes it once a frame.
+static void Ending()
+{
+    System.Collections.IEnumerator ending = GameplayMaster.instance.EndingCoroutine_Main();
+    int frames = 1;
+    for (; ending.MoveNext(); frames++) EngineHost.Frame();
+    Console.WriteLine($"ending took {frames} frames, free roaming {GameplayMaster.EndingFreeRoaming}");
 }
 
 static void State()
@@ -100,5 +121,5 @@ static void State()
     Console.WriteLine("drawer: " + string.Join(", ", PowerupScript.array_InDrawer.Select(p => p?.identifier.ToString() ?? "-")));
     Console.WriteLine("shop: " + string.Join(", ", StoreCapsuleScript.list.Select(c => c.isRefreshButton ? $"restock {c.GetCapsuleCost()}" : $"{c.id}:{c.powerup?.identifier.ToString() ?? "-"} {c.GetCapsuleCost()}")));
     Console.WriteLine($"symbols: " + string.Join(", ", Enum.GetValues<SymbolScript.Kind>().Take(7).Select(k => $"{k} {GameplayData.Symbol_Chance_GetAsPercentage(k):0.0}%")));
-    Console.WriteLine($"last spin: {GameplayMaster.instance.lastSpin}  player at {PlayerScript.instanceP1.transform.position}");
+    Console.WriteLine($"last spin: {GameplayMaster.instance.lastSpin}  player at {PlayerScript.instanceP1.transform.position}  camera at {CameraController.instance.freeCamTransform.position}");
 }
