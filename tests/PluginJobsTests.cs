@@ -24,13 +24,21 @@ public class PluginJobsTests
         Paths.ConfigPath = ConfigDir;
         // Options whose patches are installed only at start.
         File.WriteAllText(Path.Combine(ConfigDir, "com.cloverpit.sandbox.cfg"),
-            "[Fun]\nDisableGameOver = true\nDualMemoryCards = true\nLockSeedEnabled = false\n");
+            "[Fun]\nDisableGameOver = true\nDualMemoryCards = true\nLockSeedEnabled = false\nShortenPostDoorEnding = true\n[Safety]\nUnlockCurrencyCaps = true\n");
         new GameObject("BepInEx_Manager").AddComponent<Plugin>();
     }
 
     private static void OpenMenu()
     {
         if (!CloverPitAllInOne.UI.ModMenuUI.IsOpen) { EngineHost.PressKey(KeyCode.F1); EngineHost.Frame(); }
+    }
+
+    private static void OpenSandbox(int subTab)
+    {
+        OpenMenu();
+        ModConfig.SelectedSidebarTab.Value = "Sandbox";
+        ModConfig.SelectedSubTabSandbox.Value = subTab;
+        EngineHost.Frame();
     }
 
     private static bool Drawn(string text) => EngineHost.Controls.Any(c => c.Text.Contains(text));
@@ -90,10 +98,7 @@ public class PluginJobsTests
     public void SandboxMenuGivesCharmsAndAddsCoinsRefusingBadText()
     {
         GameplayMaster.StartRun();
-        OpenMenu();
-        ModConfig.SelectedSidebarTab.Value = "Sandbox";
-        ModConfig.SelectedSubTabSandbox.Value = 3;
-        EngineHost.Frame();
+        OpenSandbox(3);
         EngineHost.Type("Coins to add", "abc");
         EngineHost.Frame();
         EngineHost.Click("Add coins");
@@ -158,6 +163,40 @@ public class PluginJobsTests
         Assert.Contains("SecondaryMemoryCardId = STORE_DISCOUNT", File.ReadAllText(Path.Combine(ConfigDir, "com.cloverpit.sandbox.cfg")));
         Tab2MildCheatHelper.ClearSecondaryMemoryCard();
         Assert.False(Tab2MildCheatHelper.HasActiveSecondaryCard);
+    }
+
+    [Fact]
+    public void ShortenedEndingTakesThreeFramesAndWarpStopsBeforeTheControlPoint()
+    {
+        GameplayMaster.StartRun();
+        OpenSandbox(0);
+        EngineHost.Click("Warp to the ending control point");
+        EngineHost.Frame();
+        Assert.True(Drawn("Only in the ending area."));
+
+        // The game resumes the ending coroutine once a frame; unshortened it takes 21.
+        System.Collections.IEnumerator ending = GameplayMaster.instance.EndingCoroutine_Main();
+        int frames = 1;
+        for (; ending.MoveNext(); frames++) EngineHost.Frame();
+        Assert.Equal(3, frames);
+        Assert.True(GameplayMaster.EndingFreeRoaming);
+
+        EngineHost.Click("Warp to the ending control point");
+        EngineHost.Frame();
+        Vector3 gap = PlayerScript.instanceP1.transform.position - EndingAreaScript.instance.planciaObj.transform.position;
+        Assert.Equal(4.5f, gap.magnitude, 3);
+    }
+
+    [Fact]
+    public void UnlockedInterestCapLetsARateAboveAHundredStand()
+    {
+        GameplayMaster.StartRun();
+        GameplayData.InterestRateSet(250f);
+        Assert.Equal(250f, GameplayData.InterestRateGet());
+        ModConfig.UnlockCurrencyCaps.Value = false;
+        GameplayData.InterestRateSet(250f);
+        Assert.Equal(100f, GameplayData.InterestRateGet());
+        ModConfig.UnlockCurrencyCaps.Value = true;
     }
 
     [Theory]
