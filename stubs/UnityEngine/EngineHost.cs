@@ -44,6 +44,7 @@ namespace UnityEngine
 
         internal static readonly HashSet<KeyCode> KeysDownThisFrame = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> KeysHeld = new HashSet<KeyCode>();
+        internal static readonly List<Action> PendingWindows = new List<Action>();
 
         public static float FrameSeconds = 1f / 60f;
         public static IReadOnlyList<DrawnControl> Controls { get; private set; } = new List<DrawnControl>();
@@ -107,7 +108,12 @@ namespace UnityEngine
             _lastLabel = "";
             GUI.enabled = true;
             GUI.tooltip = "";
-            ForEachBehaviour(b => Invoke(b, "OnGUI"));
+            ForEachBehaviour(b =>
+            {
+                Invoke(b, "OnGUI");
+                foreach (Action window in PendingWindows.ToList()) window();
+                PendingWindows.Clear();
+            });
         }
 
         private static void ForEachBehaviour(Action<Behaviour> action)

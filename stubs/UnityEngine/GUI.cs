@@ -87,9 +87,10 @@ namespace UnityEngine
         public static string tooltip = "";
         public static bool enabled = true;
 
+        /// <summary>As in Unity, the window's function runs after the OnGUI that placed it, so the returned rect is the one passed in.</summary>
         public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content, GUIStyle style)
         {
-            func(id);
+            EngineHost.PendingWindows.Add(() => func(id));
             return clientRect;
         }
 
