@@ -13,19 +13,47 @@ using Xunit;
 [CollectionDefinition("plugin", DisableParallelization = true)]
 public class PluginCollection { }
 
+[BepInPlugin("test.autobuy", "Auto Buy", "1.0.0")]
+public class AutoBuyPlugin : BaseUnityPlugin { }
+
 [Collection("plugin")]
 public class PluginJobsTests
 {
     private static readonly string ConfigDir = Path.Combine(Path.GetTempPath(), "cloverpit-tests-" + System.Environment.ProcessId);
+    private static readonly string ConfigFilePath = Path.Combine(ConfigDir, "com.cloverpit.sandbox.cfg");
 
     static PluginJobsTests()
     {
         Directory.CreateDirectory(ConfigDir);
         Paths.ConfigPath = ConfigDir;
         // Options whose patches are installed only at start.
-        File.WriteAllText(Path.Combine(ConfigDir, "com.cloverpit.sandbox.cfg"),
-            "[Fun]\nDisableGameOver = true\nDualMemoryCards = true\nLockSeedEnabled = false\nShortenPostDoorEnding = true\n[Safety]\nUnlockCurrencyCaps = true\n");
+        File.WriteAllText(ConfigFilePath, "[Fun]\nDisableGameOver = true\nDualMemoryCards = true\nLockSeedEnabled = false\nShortenPostDoorEnding = true\n" +
+            "FirstShopOneItemFree = true\nEnableLuckMultiplierPatch = true\n[Safety]\nUnlockCurrencyCaps = true\n");
+        // The loader starts every plug-in it finds; this one's GUID names an auto-buy tool.
+        var manager = new GameObject("BepInEx_Manager");
+        manager.AddComponent<AutoBuyPlugin>();
+        manager.AddComponent<Plugin>();
+    }
+
+    /// <summary>A new game start: the scene and the cached language are gone, and the plug-in reads its config file again.</summary>
+    private static void Restart()
+    {
+        EngineHost.Reset();
+        CloverPitAllInOne.UI.Localization.InvalidateCache();
         new GameObject("BepInEx_Manager").AddComponent<Plugin>();
+        EngineHost.Frame();
+    }
+
+    private static void SlideAndFrame(string label, float value)
+    {
+        EngineHost.Slide(label, value);
+        EngineHost.Frame();
+    }
+
+    private static void ClickAndFrame(string text)
+    {
+        EngineHost.Click(text);
+        EngineHost.Frame();
     }
 
     private static void OpenMenu()
@@ -33,10 +61,10 @@ public class PluginJobsTests
         if (!CloverPitAllInOne.UI.ModMenuUI.IsOpen) { EngineHost.PressKey(KeyCode.F1); EngineHost.Frame(); }
     }
 
-    private static void OpenSandbox(int subTab)
+    private static void OpenTab(string tab, int subTab = 0)
     {
         OpenMenu();
-        ModConfig.SelectedSidebarTab.Value = "Sandbox";
+        ModConfig.SelectedSidebarTab.Value = tab;
         ModConfig.SelectedSubTabSandbox.Value = subTab;
         EngineHost.Frame();
     }
@@ -47,7 +75,7 @@ public class PluginJobsTests
     public void PluginLoadsWritesConfigAndMenuOpensWithF1()
     {
         Assert.Contains(ManualLogSource.Lines, l => l.Contains("CloverPit Sandbox 2.0.0 loaded"));
-        string cfg = File.ReadAllText(Path.Combine(ConfigDir, "com.cloverpit.sandbox.cfg"));
+        string cfg = File.ReadAllText(ConfigFilePath);
         Assert.Contains("MenuToggleKey = F1", cfg);
         OpenMenu();
         Assert.True(Drawn("CloverPit Sandbox v2.0.0"));
@@ -98,7 +126,7 @@ public class PluginJobsTests
     public void SandboxMenuGivesCharmsAndAddsCoinsRefusingBadText()
     {
         GameplayMaster.StartRun();
-        OpenSandbox(3);
+        OpenTab("Sandbox", 3);
         EngineHost.Type("Coins to add", "abc");
         EngineHost.Frame();
         EngineHost.Click("Add coins");
@@ -132,8 +160,10 @@ public class PluginJobsTests
     public void ForcedSymbolsDecideTheSpinAndForced666TakesTheCoins()
     {
         GameplayMaster.StartRun();
+        GameplayData.SeedInitSpecific(1); // a seed whose first spin rolls no natural 666
         Tab3HeavyCheatHelper.SetSymbolHundred(SymbolScript.Kind.Seven, "Seven");
         string spin = GameplayMaster.instance.Spin();
+        Assert.True(spin.Split(' ').Count(s => s == "Seven") == 15, spin);
         Assert.Equal(15, spin.Split(' ').Count(s => s == "Seven"));
         Tab3HeavyCheatHelper.ResetAllSymbolChances();
         Tab3HeavyCheatHelper.Force666NextSpin = true;
@@ -160,7 +190,7 @@ public class PluginJobsTests
         Assert.True(DeckBoxUI.ChooseCard(RunModifierScript.Identifier.STORE_DISCOUNT));
         Assert.Equal(RunModifierScript.Identifier.ENGAGER, GameplayData.RunModifier_GetCurrent());
         Assert.Equal(1, StoreCapsuleScript.PowerupDiscountGet());
-        Assert.Contains("SecondaryMemoryCardId = STORE_DISCOUNT", File.ReadAllText(Path.Combine(ConfigDir, "com.cloverpit.sandbox.cfg")));
+        Assert.Contains("SecondaryMemoryCardId = STORE_DISCOUNT", File.ReadAllText(ConfigFilePath));
         Tab2MildCheatHelper.ClearSecondaryMemoryCard();
         Assert.False(Tab2MildCheatHelper.HasActiveSecondaryCard);
     }
@@ -169,7 +199,7 @@ public class PluginJobsTests
     public void ShortenedEndingTakesThreeFramesAndWarpStopsBeforeTheControlPoint()
     {
         GameplayMaster.StartRun();
-        OpenSandbox(0);
+        OpenTab("Sandbox", 0);
         EngineHost.Click("Warp to the ending control point");
         EngineHost.Frame();
         Assert.True(Drawn("Only in the ending area."));
@@ -197,6 +227,148 @@ public class PluginJobsTests
         GameplayData.InterestRateSet(250f);
         Assert.Equal(100f, GameplayData.InterestRateGet());
         ModConfig.UnlockCurrencyCaps.Value = true;
+    }
+
+    [Fact]
+    public void LanguageButtonsSwitchTheMenuAndTheChoiceSurvivesARestart()
+    {
+        OpenTab("Home");
+        ClickAndFrame("JA");
+        Assert.True(Drawn("概要"));
+        Restart();
+        OpenTab("Home");
+        Assert.True(Drawn("概要"));
+        ClickAndFrame("EN");
+        Assert.True(Drawn("Overview"));
+        Assert.Contains("Language = English", File.ReadAllText(ConfigFilePath));
+    }
+
+    [Fact]
+    public void LayoutSurvivesARestartAndResetWindowRestoresTheDefaultSize()
+    {
+        OpenTab("Home");
+        ClickAndFrame("Compact window");
+        SlideAndFrame("UI scale", 1.2f);
+        SlideAndFrame("Font size (default font)", 18f);
+        ModConfig.WindowWidth.Value = 900f;
+        Restart();
+        Assert.False(ModConfig.MenuFullScreenMode.Value);
+        Assert.Equal(1.2f, ModConfig.UiScale.Value, 3);
+        Assert.Equal(18, ModConfig.FontSize.Value);
+        OpenTab("Home");
+        Assert.True(Drawn("900 x 640"));
+        ClickAndFrame("Reset window");
+        Assert.Equal(740f, ModConfig.WindowWidth.Value);
+        Assert.Equal(660f, ModConfig.WindowHeight.Value);
+        ModConfig.MenuFullScreenMode.Value = true;
+        ModConfig.UiScale.Value = 1f;
+        ModConfig.FontSize.Value = 14;
+    }
+
+    [Fact]
+    public void ALoadedPluginMatchingAKeywordHasItsModulesSkippedUnlessAutoSkipIsOff()
+    {
+        Assert.True(ModCompatibilityDetector.IsModuleSkipped("AutoCharmPicker", out string mods));
+        Assert.Equal("Auto Buy (test.autobuy)", mods);
+        OpenTab("Home");
+        Assert.True(Drawn("Other plugins: 1 / Skipped: 1"));
+        ClickAndFrame("Auto-skip patches that overlap other mods");
+        ModCompatibilityDetector.ScanInstalledMods(); // as the next start does
+        Assert.Empty(ModCompatibilityDetector.GetAllSkippedModules());
+        ModConfig.AutoDetectConflictingMods.Value = true;
+        ModCompatibilityDetector.ScanInstalledMods();
+    }
+
+    [Fact]
+    public void ComfortPresetMakesOptionsNeutralAndTestingTurnsOnItsThree()
+    {
+        string saved = File.ReadAllText(ConfigFilePath);
+        ModConfig.MaxCharmsOffset.Value = 3;
+        ModConfig.BaseLuckMultiplier.Value = 2f;
+        ModConfig.FunJumpEnabled.Value = true;
+        ModConfig.CurrencyOverflowGuard.Value = false;
+        OpenTab("Home");
+        ClickAndFrame("Comfort");
+        Assert.Equal(0, ModConfig.MaxCharmsOffset.Value);
+        Assert.Equal(1f, ModConfig.BaseLuckMultiplier.Value);
+        Assert.False(ModConfig.FunJumpEnabled.Value || ModConfig.DisableGameOver.Value || ModConfig.UnlockCurrencyCaps.Value);
+        ClickAndFrame("Testing");
+        Assert.True(ModConfig.FreeShopReroll.Value && ModConfig.DisableGameOver.Value && ModConfig.CurrencyOverflowGuard.Value);
+        File.WriteAllText(ConfigFilePath, saved);
+        Restart();
+    }
+
+    [Fact]
+    public void ShopAndRunOptionsChangeWhatTheGameChargesAndCounts()
+    {
+        ModConfig.FreeShopReroll.Value = false;
+        GameplayMaster.StartRun();
+        var restock = StoreCapsuleScript.list.First(c => c.isRefreshButton);
+        Assert.Equal(0, StoreCapsuleScript.list[0].GetCapsuleCost());
+        Assert.Equal(StoreCapsuleScript.BuyResult.Yes, StoreCapsuleScript.BuyTry(0));
+        Assert.True(StoreCapsuleScript.list[1].GetCapsuleCost() > 0);
+        Assert.True(restock.GetCapsuleCost() > 0);
+
+        int max = GameplayData.MaxEquippablePowerupsGet(true);
+        var debt = GameplayData.DebtGet();
+        OpenTab("Sandbox", 4);
+        ClickAndFrame("Free shop restock");
+        ClickAndFrame("+1");
+        SlideAndFrame("Base luck", 2f);
+        SlideAndFrame("Debt multiplier", 2f);
+        Assert.Equal(0, restock.GetCapsuleCost());
+        Assert.Equal(max + 1, GameplayData.MaxEquippablePowerupsGet(true));
+        Assert.Equal(2f, GameplayData.LuckGet());
+        Assert.Equal(debt * 2, GameplayData.DebtGet());
+        ModConfig.FreeShopReroll.Value = false;
+        ModConfig.MaxCharmsOffset.Value = 0;
+        ModConfig.BaseLuckMultiplier.Value = 1f;
+        ModConfig.DebtMultiplier.Value = 1f;
+    }
+
+    [Fact]
+    public void WalkSpeedMovesThePlayerFartherAndRepairFixesBrokenCurrency()
+    {
+        GameplayMaster.StartRun();
+        OpenTab("Sandbox", 0);
+        SlideAndFrame("Walk speed", 2f);
+        EngineHost.PressKey(KeyCode.F1);
+        EngineHost.Frame();
+        float z = PlayerScript.instanceP1.transform.position.z;
+        EngineHost.PressKey(KeyCode.W);
+        EngineHost.Frame();
+        Assert.Equal(2f * PlayerScript.WalkSpeed * EngineHost.FrameSeconds, PlayerScript.instanceP1.transform.position.z - z, 4);
+        ModConfig.MoveSpeedMultiplier.Value = 1f;
+
+        ModConfig.CurrencyOverflowGuard.Value = false;
+        GameplayData.CoinsSet(-5);
+        GameplayData.CloverTicketsSet(-5);
+        ModConfig.CurrencyOverflowGuard.Value = true;
+        OpenTab("Sandbox", 0);
+        ClickAndFrame("Check & repair currency");
+        Assert.True(Drawn("Repaired 2 currency value(s)."));
+        Assert.Equal(0, GameplayData.CoinsGet());
+        Assert.Equal(0, GameplayData.CloverTicketsGet());
+    }
+
+    [Fact]
+    public void BuildsSaveUnderAnAutoNameLoadInANewRunAndDelete()
+    {
+        GameplayMaster.StartRun();
+        Tab3HeavyCheatHelper.GiveCharmDirect(PowerupScript.Identifier.Magnet, true);
+        OpenTab("Sandbox", 5);
+        ClickAndFrame("Save build");
+        var build = Assert.Single(BuildPresetManager.GetPresets());
+        Assert.StartsWith("ビルド_", build.Name);
+        Assert.Contains(build.Name, File.ReadAllText(BuildPresetManager.PresetFilePath));
+
+        GameplayMaster.StartRun();
+        EngineHost.Frame();
+        ClickAndFrame("Load");
+        Assert.Contains(PowerupScript.list_EquippedNormal, p => p.identifier == PowerupScript.Identifier.Magnet);
+        ClickAndFrame("Delete");
+        Assert.Empty(BuildPresetManager.GetPresets());
+        Assert.DoesNotContain(build.Name, File.ReadAllText(BuildPresetManager.PresetFilePath));
     }
 
     [Theory]
