@@ -129,14 +129,12 @@ public class PluginJobsTests
         OpenTab("Sandbox", 3);
         EngineHost.Type("Coins to add", "abc");
         EngineHost.Frame();
-        EngineHost.Click("Add coins");
-        EngineHost.Frame();
+        ClickAndFrame("Add coins");
         Assert.True(Drawn("Not a whole number"));
         EngineHost.Type("Coins to add", "500");
         EngineHost.Frame();
         var coins = GameplayData.CoinsGet();
-        EngineHost.Click("Add coins");
-        EngineHost.Frame();
+        ClickAndFrame("Add coins");
         Assert.Equal(coins + 500, GameplayData.CoinsGet());
 
         Assert.Contains("Gave", Tab3HeavyCheatHelper.GiveCharmDirect(PowerupScript.Identifier.Magnet, true));
@@ -163,7 +161,6 @@ public class PluginJobsTests
         GameplayData.SeedInitSpecific(1); // a seed whose first spin rolls no natural 666
         Tab3HeavyCheatHelper.SetSymbolHundred(SymbolScript.Kind.Seven, "Seven");
         string spin = GameplayMaster.instance.Spin();
-        Assert.True(spin.Split(' ').Count(s => s == "Seven") == 15, spin);
         Assert.Equal(15, spin.Split(' ').Count(s => s == "Seven"));
         Tab3HeavyCheatHelper.ResetAllSymbolChances();
         Tab3HeavyCheatHelper.Force666NextSpin = true;
@@ -200,8 +197,7 @@ public class PluginJobsTests
     {
         GameplayMaster.StartRun();
         OpenTab("Sandbox", 0);
-        EngineHost.Click("Warp to the ending control point");
-        EngineHost.Frame();
+        ClickAndFrame("Warp to the ending control point");
         Assert.True(Drawn("Only in the ending area."));
 
         // The game resumes the ending coroutine once a frame; unshortened it takes 21.
@@ -211,8 +207,7 @@ public class PluginJobsTests
         Assert.Equal(3, frames);
         Assert.True(GameplayMaster.EndingFreeRoaming);
 
-        EngineHost.Click("Warp to the ending control point");
-        EngineHost.Frame();
+        ClickAndFrame("Warp to the ending control point");
         Vector3 gap = PlayerScript.instanceP1.transform.position - EndingAreaScript.instance.planciaObj.transform.position;
         Assert.Equal(4.5f, gap.magnitude, 3);
     }
