@@ -110,9 +110,15 @@ namespace UnityEngine
             GUI.tooltip = "";
             ForEachBehaviour(b =>
             {
+                GUILayout.OpenGroups = 0;
                 Invoke(b, "OnGUI");
                 foreach (Action window in PendingWindows.ToList()) window();
                 PendingWindows.Clear();
+                // Unity reports layout Begin/End calls that don't match as a GUI error.
+                if (GUILayout.OpenGroups != 0)
+                {
+                    throw new InvalidOperationException($"GUI Error: Invalid GUILayout state in {b.GetType().Name}. Verify that all layout Begin/End calls match");
+                }
             });
         }
 

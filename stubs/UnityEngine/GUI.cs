@@ -124,15 +124,18 @@ namespace UnityEngine
         public static GUILayoutOption ExpandWidth(bool e) => Option;
         public static GUILayoutOption ExpandHeight(bool e) => Option;
 
-        public static void BeginHorizontal(params GUILayoutOption[] options) { }
-        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) { }
-        public static void EndHorizontal() { }
-        public static void BeginVertical(params GUILayoutOption[] options) { }
-        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
-        public static void EndVertical() { }
-        public static Vector2 BeginScrollView(Vector2 pos, params GUILayoutOption[] options) => pos;
-        public static Vector2 BeginScrollView(Vector2 pos, bool alwaysH, bool alwaysV, params GUILayoutOption[] options) => pos;
-        public static void EndScrollView() { }
+        /// <summary>Open layout groups; EngineHost checks that each OnGUI closes all it opens.</summary>
+        internal static int OpenGroups;
+
+        public static void BeginHorizontal(params GUILayoutOption[] options) => OpenGroups++;
+        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] options) => OpenGroups++;
+        public static void EndHorizontal() => OpenGroups--;
+        public static void BeginVertical(params GUILayoutOption[] options) => OpenGroups++;
+        public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) => OpenGroups++;
+        public static void EndVertical() => OpenGroups--;
+        public static Vector2 BeginScrollView(Vector2 pos, params GUILayoutOption[] options) { OpenGroups++; return pos; }
+        public static Vector2 BeginScrollView(Vector2 pos, bool alwaysH, bool alwaysV, params GUILayoutOption[] options) { OpenGroups++; return pos; }
+        public static void EndScrollView() => OpenGroups--;
         public static void Space(float pixels) { }
         public static void FlexibleSpace() { }
 
