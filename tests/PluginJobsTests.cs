@@ -139,6 +139,9 @@ public class PluginJobsTests
 
         Assert.Contains("Gave", Tab3HeavyCheatHelper.GiveCharmDirect(PowerupScript.Identifier.Magnet, true));
         Assert.True(Tab3HeavyCheatHelper.IsCharmEquippedOrInDrawer(PowerupScript.Identifier.Magnet));
+        OpenTab("Sandbox", 1);
+        ClickAndFrame("Delete");
+        Assert.False(Tab3HeavyCheatHelper.IsCharmEquippedOrInDrawer(PowerupScript.Identifier.Magnet));
     }
 
     [Fact]
@@ -147,6 +150,11 @@ public class PluginJobsTests
         GameplayMaster.StartRun();
         Tab3HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.BoneCharm);
         Tab3HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.TicketPrinter);
+        Tab3HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.Magnet);
+        OpenTab("Sandbox", 1);
+        EngineHost.Click("Remove", 2);
+        EngineHost.Frame();
+        Assert.Equal(2, Tab3HeavyCheatHelper.ReservedShopCharms.Count);
         foreach (var c in StoreCapsuleScript.list) c.powerup = null;
         Tab3HeavyCheatHelper.ForceRestockShopNow();
         Assert.Equal(PowerupScript.Identifier.BoneCharm, StoreCapsuleScript.list[0].powerup.identifier);

@@ -1549,10 +1549,11 @@ namespace CloverPitAllInOne.UI
                         GUILayout.Label($"{i + 1}. {Tab3HeavyCheatHelper.GetCharmDisplayName(id)} ({id})", _labelStyle, GUILayout.ExpandWidth(true));
                         if (GUILayout.Button(Localization.T("btn.remove"), _buttonStyle, GUILayout.Width(64f), GUILayout.Height(22f)))
                         {
-                            // Removing an entry shifts the later ones, so the loop stops at once
-                            // instead of reading shifted indices. The queue is redrawn in full on
-                            // the next frame.
+                            // Removing an entry shifts the later ones, so the loop closes the row and
+                            // stops at once instead of reading shifted indices. The queue is redrawn
+                            // in full on the next frame.
                             Tab3HeavyCheatHelper.RemoveReservationAt(i);
+                            GUILayout.EndHorizontal();
                             break;
                         }
                         GUILayout.EndHorizontal();
@@ -1622,11 +1623,12 @@ namespace CloverPitAllInOne.UI
                     GUILayout.Label($"[{entry.tag}] {Tab3HeavyCheatHelper.SafeGetPowerupDisplayName(entry.script)}", _labelStyle, GUILayout.ExpandWidth(true));
                     if (GUILayout.Button(Localization.T("btn.delete"), _dangerButtonStyle, GUILayout.Width(64f), GUILayout.Height(22f)))
                     {
-                        // Deleting changes the lists read above, so the loop stops after one
-                        // deletion. The next frame rebuilds the entries.
+                        // Deleting changes the lists read above, so the loop closes the row and
+                        // stops after one deletion. The next frame rebuilds the entries.
                         string msg = Tab3HeavyCheatHelper.RemoveCharmDirect(entry.script.identifier);
                         SetStatus(msg);
                         Tab1RuntimeController.ShowToast(msg, 2.0f);
+                        GUILayout.EndHorizontal();
                         break;
                     }
                     GUILayout.EndHorizontal();
@@ -1998,9 +2000,10 @@ namespace CloverPitAllInOne.UI
                         GUILayout.Space(4f);
                         if (GUILayout.Button(Localization.T("btn.delete"), _dangerButtonStyle, GUILayout.Width(58f), GUILayout.Height(26f)))
                         {
-                            // Deleting changes the list being iterated, so the loop stops. The
-                            // list is redrawn on the next frame.
+                            // Deleting changes the list being iterated, so the loop closes the row
+                            // and stops. The list is redrawn on the next frame.
                             SetStatus(BuildPresetManager.DeleteBuild(preset.Name));
+                            GUILayout.EndHorizontal();
                             break;
                         }
                         GUILayout.EndHorizontal();
