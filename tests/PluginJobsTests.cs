@@ -343,6 +343,19 @@ public class PluginJobsTests
         Assert.Equal(2f * PlayerScript.WalkSpeed * EngineHost.FrameSeconds, PlayerScript.instanceP1.transform.position.z - z, 4);
         ModConfig.MoveSpeedMultiplier.Value = 1f;
 
+        // A jump cut short by leaving the roaming state doesn't leave the camera lifted.
+        ModConfig.FunJumpEnabled.Value = true;
+        DeckBoxUI.instance = null;
+        EngineHost.PressKey(KeyCode.Space);
+        EngineHost.Frame(3);
+        Assert.True(CameraController.instance.freeCamTransform.position.y > 1.7f);
+        GameplayMaster.SetGamePhase(GameplayMaster.GamePhase.Hand);
+        EngineHost.Frame();
+        GameplayMaster.SetGamePhase(GameplayMaster.GamePhase.Roaming);
+        EngineHost.Frame(100);
+        Assert.Equal(1.6f, CameraController.instance.freeCamTransform.position.y, 4);
+        ModConfig.FunJumpEnabled.Value = false;
+
         ModConfig.CurrencyOverflowGuard.Value = false;
         GameplayData.CoinsSet(-5);
         GameplayData.CloverTicketsSet(-5);

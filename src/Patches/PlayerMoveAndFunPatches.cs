@@ -32,6 +32,21 @@ internal static class PlayerMoveAndFunPatches
     private static float _virtualJumpVel = 0f;
     private static float _jumpCooldown = 0f;
 
+    /// <summary>
+    /// Forces a recapture of the base Y. A camera still lifted by a jump is first put back on its
+    /// base, so the lift doesn't become part of the next base.
+    /// </summary>
+    private static void DropCameraBase()
+    {
+        if (_hasBaseCamY && _virtualJumpHeight > 0f && CameraController.instance != null && CameraController.instance.freeCamTransform != null)
+        {
+            Vector3 pos = CameraController.instance.freeCamTransform.position;
+            pos.y = _baseCamY;
+            CameraController.instance.freeCamTransform.position = pos;
+        }
+        _hasBaseCamY = false;
+    }
+
     [HarmonyPatch(typeof(PlayerScript), "Update")]
     internal static class PlayerMovementAndFunPatch
     {
@@ -65,7 +80,7 @@ internal static class PlayerMoveAndFunPatches
                 {
                     // Clearing the base flag makes the camera capture a fresh base Y on the next
                     // roaming frame instead of offsetting from a stale one.
-                    _hasBaseCamY = false;
+                    DropCameraBase();
                     _virtualJumpHeight = 0f;
                     _virtualJumpVel = 0f;
                     return;
@@ -158,9 +173,9 @@ internal static class PlayerMoveAndFunPatches
                 }
                 else
                 {
+                    DropCameraBase();
                     _virtualJumpHeight = 0f;
                     _virtualJumpVel = 0f;
-                    _hasBaseCamY = false;
                 }
 
                 rb.linearVelocity = currentVel;
@@ -188,7 +203,7 @@ internal static class PlayerMoveAndFunPatches
                 // recaptured.
                 if (CameraController.GetPositionKind() != CameraController.PositionKind.FreeCamera)
                 {
-                    _hasBaseCamY = false;
+                    DropCameraBase();
                     return;
                 }
 
