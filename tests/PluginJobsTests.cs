@@ -35,11 +35,12 @@ public class PluginJobsTests
         manager.AddComponent<Plugin>();
     }
 
-    /// <summary>A new game start: the scene and the cached language are gone, and the plug-in reads its config file again.</summary>
+    /// <summary>A new game start: the scene, the cached language and presets are gone, and the plug-in reads its config file again.</summary>
     private static void Restart()
     {
         EngineHost.Reset();
         CloverPitAllInOne.UI.Localization.InvalidateCache();
+        typeof(BuildPresetManager).GetField("_presets", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.SetValue(null, null);
         new GameObject("BepInEx_Manager").AddComponent<Plugin>();
         EngineHost.Frame();
     }
@@ -385,6 +386,15 @@ public class PluginJobsTests
         ClickAndFrame("Delete");
         Assert.Empty(BuildPresetManager.GetPresets());
         Assert.DoesNotContain(build.Name, File.ReadAllText(BuildPresetManager.PresetFilePath));
+
+        // A presets file that can't be read is kept when a build is saved.
+        string damaged = "{ \"presets\": [ { \"name\": \"Old\"";
+        File.WriteAllText(BuildPresetManager.PresetFilePath, damaged);
+        Restart();
+        GameplayMaster.StartRun();
+        Tab3HeavyCheatHelper.GiveCharmDirect(PowerupScript.Identifier.Magnet, true);
+        BuildPresetManager.SaveCurrentBuild("New");
+        Assert.Equal(damaged, File.ReadAllText(BuildPresetManager.PresetFilePath));
     }
 
     [Theory]

@@ -30,6 +30,9 @@ namespace CloverPitAllInOne.Features
         /// </summary>
         private static List<BuildPreset> _presets = null;
 
+        /// <summary>True when the file exists but LoadFromDisk could not read it to the end.</summary>
+        private static bool _fileUnreadable = false;
+
         public static string PresetFilePath
         {
             // Built again on every access from BepInEx's config path, so it always points inside
@@ -238,7 +241,13 @@ namespace CloverPitAllInOne.Features
         private static void SaveToDisk()
         {
             // Any I/O or formatting error is logged and swallowed, so callers can't tell whether
-            // the write succeeded.
+            // the write succeeded. A file that could not be read is left as it is, so the presets
+            // it holds are not replaced by the list read from it.
+            if (_fileUnreadable)
+            {
+                Plugin.Log?.LogWarning("BuildPresetManager: " + PresetFilePath + " could not be read and is not overwritten");
+                return;
+            }
             try
             {
                 string dir = Path.GetDirectoryName(PresetFilePath);
@@ -287,7 +296,8 @@ namespace CloverPitAllInOne.Features
         private static void LoadFromDisk()
         {
             // The list is replaced before anything is read. A missing file, a bad parse or an
-            // exception leaves it empty, or holding only the presets read before the failure.
+            // exception leaves it empty, or holding only the presets read before the failure, and
+            // the last two mark the file unreadable.
             _presets = new List<BuildPreset>();
             try
             {
@@ -295,6 +305,7 @@ namespace CloverPitAllInOne.Features
                 {
                     return;
                 }
+                _fileUnreadable = true;
                 string content = File.ReadAllText(PresetFilePath, Encoding.UTF8);
 
                 int pos = 0;
@@ -355,6 +366,7 @@ namespace CloverPitAllInOne.Features
                     }
                     _presets.Add(p);
                 }
+                _fileUnreadable = false;
             }
             catch (Exception ex)
             {
