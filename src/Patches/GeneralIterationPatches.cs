@@ -145,8 +145,8 @@ namespace CloverPitAllInOne.Patches
             {
                 try
                 {
-                    // Only a new game sets the flag; loading a save skips this branch and leaves
-                    // the flag as it was.
+                    // Only a new game sets the flag; loading a save clears it, so an offer left
+                    // unused in an earlier game doesn't carry over.
                     if (isNewGame)
                     {
                         Features.Tab2MildCheatHelper.ClearSecondaryMemoryCard();
@@ -157,6 +157,10 @@ namespace CloverPitAllInOne.Patches
                             // refreshed to show the free price.
                             StoreCapsuleScript.RefreshCostTextAll();
                         }
+                    }
+                    else
+                    {
+                        Features.Tab2MildCheatHelper.FirstShopFreeItemAvailable = false;
                     }
                 }
                 catch (Exception ex)
