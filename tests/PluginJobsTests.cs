@@ -51,9 +51,9 @@ public class PluginJobsTests
         EngineHost.Frame();
     }
 
-    private static void ClickAndFrame(string text)
+    private static void ClickAndFrame(string text, int occurrence = 0)
     {
-        EngineHost.Click(text);
+        EngineHost.Click(text, occurrence);
         EngineHost.Frame();
     }
 
@@ -153,8 +153,7 @@ public class PluginJobsTests
         Tab3HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.TicketPrinter);
         Tab3HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.Magnet);
         OpenTab("Sandbox", 1);
-        EngineHost.Click("Remove", 2);
-        EngineHost.Frame();
+        ClickAndFrame("Remove", 2);
         Assert.Equal(2, Tab3HeavyCheatHelper.ReservedShopCharms.Count);
         foreach (var c in StoreCapsuleScript.list) c.powerup = null;
         Tab3HeavyCheatHelper.ForceRestockShopNow();
