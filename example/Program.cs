@@ -116,7 +116,7 @@ static void State()
     Console.WriteLine($"coins {GameplayData.CoinsGet()}  deposit {GameplayData.DepositGet()}  tickets {GameplayData.CloverTicketsGet()}  interest {GameplayData.InterestRateGet()}%");
     Console.WriteLine($"debt {GameplayData.DebtGet()} (missing {GameplayData.DebtMissingGet()})  rounds left {GameplayData.RoundsLeftToDeadline()}  spins left {GameplayData.SpinsLeftGet()}");
     Console.WriteLine($"luck {GameplayData.LuckGet()} / store {GameplayData.StoreLuckGet()} / activation {GameplayData.ActivationLuckGet()}  max charms {GameplayData.MaxEquippablePowerupsGet(true)}  666 chance {GameplayData.SixSixSix_ChanceGet()}");
-    Console.WriteLine($"memory card {GameplayData.RunModifier_GetCurrent()}  2nd {CloverPitAllInOne.Features.Tab2MildCheatHelper.SecondaryMemoryCard}");
+    Console.WriteLine($"memory card {GameplayData.RunModifier_GetCurrent()}  2nd {CloverPitAllInOne.Features.MildCheatHelper.SecondaryMemoryCard}");
     Console.WriteLine("equipped: " + string.Join(", ", PowerupScript.list_EquippedNormal.Concat(PowerupScript.list_EquippedSkeleton).Select(p => p.identifier)));
     Console.WriteLine("drawer: " + string.Join(", ", PowerupScript.array_InDrawer.Select(p => p?.identifier.ToString() ?? "-")));
     Console.WriteLine("shop: " + string.Join(", ", StoreCapsuleScript.list.Select(c => c.isRefreshButton ? $"restock {c.GetCapsuleCost()}" : $"{c.id}:{c.powerup?.identifier.ToString() ?? "-"} {c.GetCapsuleCost()}")));

@@ -27,7 +27,7 @@ namespace CloverPitAllInOne
             PatchManager.ApplyConditionalFeaturePatches(harmony);
 
             gameObject.AddComponent<ModMenuUI>();
-            gameObject.AddComponent<Tab1RuntimeController>();
+            gameObject.AddComponent<RuntimeController>();
             Log.LogInfo("CloverPit Sandbox 2.0.0 loaded.");
         }
     }

@@ -138,28 +138,28 @@ public class PluginJobsTests
         ClickAndFrame("Add coins");
         Assert.Equal(coins + 500, GameplayData.CoinsGet());
 
-        Assert.Contains("Gave", Tab3HeavyCheatHelper.GiveCharmDirect(PowerupScript.Identifier.Magnet, true));
-        Assert.True(Tab3HeavyCheatHelper.IsCharmEquippedOrInDrawer(PowerupScript.Identifier.Magnet));
+        Assert.Contains("Gave", HeavyCheatHelper.GiveCharmDirect(PowerupScript.Identifier.Magnet, true));
+        Assert.True(HeavyCheatHelper.IsCharmEquippedOrInDrawer(PowerupScript.Identifier.Magnet));
         OpenTab("Sandbox", 1);
         ClickAndFrame("Delete");
-        Assert.False(Tab3HeavyCheatHelper.IsCharmEquippedOrInDrawer(PowerupScript.Identifier.Magnet));
+        Assert.False(HeavyCheatHelper.IsCharmEquippedOrInDrawer(PowerupScript.Identifier.Magnet));
     }
 
     [Fact]
     public void ReservedCharmsAppearInTheNextRestockInOrder()
     {
         GameplayMaster.StartRun();
-        Tab3HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.BoneCharm);
-        Tab3HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.TicketPrinter);
-        Tab3HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.Magnet);
+        HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.BoneCharm);
+        HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.TicketPrinter);
+        HeavyCheatHelper.ReserveCharmForShop(PowerupScript.Identifier.Magnet);
         OpenTab("Sandbox", 1);
         ClickAndFrame("Remove", 2);
-        Assert.Equal(2, Tab3HeavyCheatHelper.ReservedShopCharms.Count);
+        Assert.Equal(2, HeavyCheatHelper.ReservedShopCharms.Count);
         foreach (var c in StoreCapsuleScript.list) c.powerup = null;
-        Tab3HeavyCheatHelper.ForceRestockShopNow();
+        HeavyCheatHelper.ForceRestockShopNow();
         Assert.Equal(PowerupScript.Identifier.BoneCharm, StoreCapsuleScript.list[0].powerup.identifier);
         Assert.Equal(PowerupScript.Identifier.TicketPrinter, StoreCapsuleScript.list[1].powerup.identifier);
-        Assert.Empty(Tab3HeavyCheatHelper.ReservedShopCharms);
+        Assert.Empty(HeavyCheatHelper.ReservedShopCharms);
     }
 
     [Fact]
@@ -167,14 +167,14 @@ public class PluginJobsTests
     {
         GameplayMaster.StartRun();
         GameplayData.SeedInitSpecific(1); // a seed whose first spin rolls no natural 666
-        Tab3HeavyCheatHelper.SetSymbolHundred(SymbolScript.Kind.Seven, "Seven");
+        HeavyCheatHelper.SetSymbolHundred(SymbolScript.Kind.Seven, "Seven");
         string spin = GameplayMaster.instance.Spin();
         Assert.Equal(15, spin.Split(' ').Count(s => s == "Seven"));
-        Tab3HeavyCheatHelper.ResetAllSymbolChances();
-        Tab3HeavyCheatHelper.Force666NextSpin = true;
+        HeavyCheatHelper.ResetAllSymbolChances();
+        HeavyCheatHelper.Force666NextSpin = true;
         Assert.StartsWith("666", GameplayMaster.instance.Spin());
         Assert.Equal(0, GameplayData.CoinsGet());
-        Assert.False(Tab3HeavyCheatHelper.Force666NextSpin);
+        Assert.False(HeavyCheatHelper.Force666NextSpin);
     }
 
     [Fact]
@@ -196,8 +196,8 @@ public class PluginJobsTests
         Assert.Equal(RunModifierScript.Identifier.ENGAGER, GameplayData.RunModifier_GetCurrent());
         Assert.Equal(1, StoreCapsuleScript.PowerupDiscountGet());
         Assert.Contains("SecondaryMemoryCardId = STORE_DISCOUNT", File.ReadAllText(ConfigFilePath));
-        Tab2MildCheatHelper.ClearSecondaryMemoryCard();
-        Assert.False(Tab2MildCheatHelper.HasActiveSecondaryCard);
+        MildCheatHelper.ClearSecondaryMemoryCard();
+        Assert.False(MildCheatHelper.HasActiveSecondaryCard);
     }
 
     [Fact]
@@ -371,7 +371,7 @@ public class PluginJobsTests
     public void BuildsSaveUnderAnAutoNameLoadInANewRunAndDelete()
     {
         GameplayMaster.StartRun();
-        Tab3HeavyCheatHelper.GiveCharmDirect(PowerupScript.Identifier.Magnet, true);
+        HeavyCheatHelper.GiveCharmDirect(PowerupScript.Identifier.Magnet, true);
         OpenTab("Sandbox", 5);
         ClickAndFrame("Save build");
         var build = Assert.Single(BuildPresetManager.GetPresets());
@@ -391,7 +391,7 @@ public class PluginJobsTests
         File.WriteAllText(BuildPresetManager.PresetFilePath, damaged);
         Restart();
         GameplayMaster.StartRun();
-        Tab3HeavyCheatHelper.GiveCharmDirect(PowerupScript.Identifier.Magnet, true);
+        HeavyCheatHelper.GiveCharmDirect(PowerupScript.Identifier.Magnet, true);
         BuildPresetManager.SaveCurrentBuild("New");
         Assert.Equal(damaged, File.ReadAllText(BuildPresetManager.PresetFilePath));
     }
@@ -401,8 +401,8 @@ public class PluginJobsTests
     [InlineData("  ", false, 0)]
     public void SeedTextParsesNumbersAndRefusesBlank(string text, bool ok, int seed)
     {
-        Assert.Equal(ok, Tab2MildCheatHelper.TryParseSeedText(text, out int parsed));
+        Assert.Equal(ok, MildCheatHelper.TryParseSeedText(text, out int parsed));
         Assert.Equal(seed, parsed);
-        Assert.True(Tab2MildCheatHelper.TryParseSeedText("clover", out int a) && Tab2MildCheatHelper.TryParseSeedText("clover", out int b) && a == b);
+        Assert.True(MildCheatHelper.TryParseSeedText("clover", out int a) && MildCheatHelper.TryParseSeedText("clover", out int b) && a == b);
     }
 }

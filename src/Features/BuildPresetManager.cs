@@ -58,7 +58,7 @@ namespace CloverPitAllInOne.Features
         {
             // Like the other public methods, it reports every outcome as a message string for
             // display instead of throwing.
-            if (!Tab3HeavyCheatHelper.IsInRun())
+            if (!HeavyCheatHelper.IsInRun())
             {
                 return "ラン開始後に保存できます";
             }
@@ -125,7 +125,7 @@ namespace CloverPitAllInOne.Features
         // --------- 読込（装備一旦全解除 → 記録を再装備） ---------
         public static string LoadBuild(string presetName)
         {
-            if (!Tab3HeavyCheatHelper.IsInRun())
+            if (!HeavyCheatHelper.IsInRun())
             {
                 return "ラン開始後に読み込みできます";
             }
@@ -139,7 +139,7 @@ namespace CloverPitAllInOne.Features
 
             // All charms are removed before any saved entry is checked, so a preset whose entries
             // are all skipped leaves no normal charms equipped.
-            Tab3HeavyCheatHelper.RemoveAllEquippedNormalCharms();
+            HeavyCheatHelper.RemoveAllEquippedNormalCharms();
 
             int restored = 0;
             int skipped = 0;

@@ -56,7 +56,7 @@ namespace CloverPitAllInOne.Patches
                     {
                         // The setter then stores whatever ClampSafeCoins returns in place of the
                         // caller's value.
-                        value = Phase3FunAndCapHelper.ClampSafeCoins(value);
+                        value = FunAndCapHelper.ClampSafeCoins(value);
                     }
                 }
                 catch (Exception ex) { Plugin.Log?.LogError("[CurrencyGuard] CoinsSet: " + ex); }
@@ -77,7 +77,7 @@ namespace CloverPitAllInOne.Patches
                 {
                     if (ModConfig.CurrencyOverflowGuard != null && ModConfig.CurrencyOverflowGuard.Value)
                     {
-                        value = Phase3FunAndCapHelper.ClampSafeCoins(value);
+                        value = FunAndCapHelper.ClampSafeCoins(value);
                     }
                 }
                 catch (Exception ex) { Plugin.Log?.LogError("[CurrencyGuard] DepositSet: " + ex); }
@@ -97,7 +97,7 @@ namespace CloverPitAllInOne.Patches
                 {
                     if (ModConfig.CurrencyOverflowGuard != null && ModConfig.CurrencyOverflowGuard.Value)
                     {
-                        value = Phase3FunAndCapHelper.ClampSafeCoins(value);
+                        value = FunAndCapHelper.ClampSafeCoins(value);
                     }
                 }
                 catch (Exception ex) { Plugin.Log?.LogError("[CurrencyGuard] RoundEarnedCoinsSet: " + ex); }
@@ -189,7 +189,7 @@ namespace CloverPitAllInOne.Patches
                     float maxAllowed = unlockCaps ? 10000f : 100f;
                     // Bounds are 0 and maxAllowed, so with caps unlocked a requested rate such as
                     // 250 can stand.
-                    float clamped = Phase3FunAndCapHelper.SanitizeFloat(value, 7f, 0f, maxAllowed, "InterestRate");
+                    float clamped = FunAndCapHelper.SanitizeFloat(value, 7f, 0f, maxAllowed, "InterestRate");
                     // Writing through the field ref bypasses the setter. This is how rates above
                     // 100 reach the field at all.
                     InterestRateFieldRef.Invoke(GameplayData.Instance) = clamped;
@@ -229,7 +229,7 @@ namespace CloverPitAllInOne.Patches
                         // above the ceiling is not touched here.
                         if (float.IsNaN(__result) || float.IsInfinity(__result) || __result < 0f)
                         {
-                            __result = Phase3FunAndCapHelper.SanitizeFloat(__result, 7f, 0f, unlockCaps ? 10000f : 100f, "InterestRate");
+                            __result = FunAndCapHelper.SanitizeFloat(__result, 7f, 0f, unlockCaps ? 10000f : 100f, "InterestRate");
                         }
                     }
                 }

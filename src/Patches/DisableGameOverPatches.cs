@@ -49,7 +49,7 @@ namespace CloverPitAllInOne.Patches
                         if (!GameplayMaster.restartQuickDeath)
                         {
                             __result = false;
-                            Tab1RuntimeController.ShowToast("Game Over prevented (Survival Mode)", 2.5f);
+                            RuntimeController.ShowToast("Game Over prevented (Survival Mode)", 2.5f);
                             return false;
                         }
                     }
@@ -87,7 +87,7 @@ namespace CloverPitAllInOne.Patches
                             // round.
                             ATMScript.instance.UpdateStrings(true);
                         }
-                        Tab1RuntimeController.ShowToast("Sandbox Survival: +1 Round added automatically", 2.5f);
+                        RuntimeController.ShowToast("Sandbox Survival: +1 Round added automatically", 2.5f);
                     }
                 }
                 catch (System.Exception e)

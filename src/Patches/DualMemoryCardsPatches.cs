@@ -49,7 +49,7 @@ namespace CloverPitAllInOne.Patches
                     {
                         // Only the subscription choice starts a fresh pair, so the old secondary
                         // card is cleared there and kept for other box kinds.
-                        Tab2MildCheatHelper.ClearSecondaryMemoryCard();
+                        MildCheatHelper.ClearSecondaryMemoryCard();
                     }
                 }
                 catch (Exception ex) { Plugin.Log?.LogError("[DualMemoryCards] OpenReset: " + ex); }
@@ -96,8 +96,8 @@ namespace CloverPitAllInOne.Patches
                         GameplayData.RunModifier_SetCurrent(card.identifier, true);
                         Panik.Sound.Play("SoundCardSelectSummon", 1f, 1f);
                         _dualCardPickStage = 1;
-                        string cardName = Tab2MildCheatHelper.GetRunModifierDisplayName(card.identifier);
-                        Tab1RuntimeController.ShowToast("Card 1: " + cardName + " -> Pick 2nd card!", 4f);
+                        string cardName = MildCheatHelper.GetRunModifierDisplayName(card.identifier);
+                        RuntimeController.ShowToast("Card 1: " + cardName + " -> Pick 2nd card!", 4f);
                         // False, with the original skipped, keeps the box open for the second
                         // pick.
                         __result = false;
@@ -111,17 +111,17 @@ namespace CloverPitAllInOne.Patches
                         // stays at 1, so the player can pick once more.
                         Panik.Sound.Play("SoundMenuError", 1f, 1f);
                         Panik.CameraGame.Shake(1f);
-                        Tab1RuntimeController.ShowToast("Pick a different 2nd card!", 2.5f);
+                        RuntimeController.ShowToast("Pick a different 2nd card!", 2.5f);
                         __result = false;
                         return false;
                     }
 
-                    Tab2MildCheatHelper.SetSecondaryMemoryCard(card.identifier, true);
+                    MildCheatHelper.SetSecondaryMemoryCard(card.identifier, true);
                     Panik.Sound.Play("SoundCardSelectSummon", 1f, 1f);
                     // Back to stage 0, so a later box starts with a primary pick again.
                     _dualCardPickStage = 0;
-                    string secondaryName = Tab2MildCheatHelper.GetRunModifierDisplayName(card.identifier);
-                    Tab1RuntimeController.ShowToast("Card 2: " + secondaryName, 3.2f);
+                    string secondaryName = MildCheatHelper.GetRunModifierDisplayName(card.identifier);
+                    RuntimeController.ShowToast("Card 2: " + secondaryName, 3.2f);
                     // True reports a completed pick, letting the caller close the box as for a
                     // normal selection.
                     __result = true;
@@ -139,7 +139,7 @@ namespace CloverPitAllInOne.Patches
             {
                 try
                 {
-                    if (Tab2MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.ENGAGER))
+                    if (MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.ENGAGER))
                     {
                         // Example: debt index 5 adds 10 points, while index 10 adds min(20, 16) =
                         // 16. A base of 90 plus 16 is clamped to 100.
@@ -161,9 +161,9 @@ namespace CloverPitAllInOne.Patches
                 {
                     // MOTORMOUTH is tested first and doubles the chance. WAGER applies only in the
                     // Hand phase, halving after a small last bet and doubling otherwise.
-                    if (Tab2MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.MOTORMOUTH))
+                    if (MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.MOTORMOUTH))
                         __result = __result * 2f;
-                    else if (Tab2MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.WAGER)
+                    else if (MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.WAGER)
                         && GameplayMaster.GetGamePhase() == GameplayMaster.GamePhase.Hand)
                         __result = __result * (GameplayData.LastBet_IsSmallGet() ? 0.5f : 2f);
                 }
@@ -180,7 +180,7 @@ namespace CloverPitAllInOne.Patches
                 try
                 {
                     // One extra phone pick on top of the multiplier the game computed.
-                    if (Tab2MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.PHONE_ENHANCER))
+                    if (MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.PHONE_ENHANCER))
                         __result = __result + 1;
                 }
                 catch (Exception ex) { Plugin.Log?.LogError("[DualMemoryCards] PhoneEnhancer: " + ex); }
@@ -196,7 +196,7 @@ namespace CloverPitAllInOne.Patches
                 try
                 {
                     // Adds 1 to the discount value the store already computed.
-                    if (Tab2MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.STORE_DISCOUNT))
+                    if (MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.STORE_DISCOUNT))
                         __result = __result + 1;
                 }
                 catch (Exception ex) { Plugin.Log?.LogError("[DualMemoryCards] StoreDiscount: " + ex); }
@@ -213,7 +213,7 @@ namespace CloverPitAllInOne.Patches
                 {
                     // Only turns an unbanned result into banned, for these four archetypes. It
                     // never lifts a ban the game set.
-                    if (!__result && Tab2MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.SMALL_POOLS))
+                    if (!__result && MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.SMALL_POOLS))
                     {
                         if (archetype == PowerupScript.Archetype.NoHands
                             || archetype == PowerupScript.Archetype.DoubleHand

@@ -3,7 +3,7 @@
  * charm limit, shop costs, luck and debt values, and read ModConfig on every call so live edits
  * apply at once. Each patch body is wrapped in try/catch and logs the error, so a failure leaves
  * the game's own result unchanged. The first-shop free item works through one shared flag on
- * Tab2MildCheatHelper. The flag is set when a new game initializes the shop, read when capsule
+ * MildCheatHelper. The flag is set when a new game initializes the shop, read when capsule
  * costs are computed, and cleared by the first real purchase or by a manual restock.
  */
 using HarmonyLib;
@@ -149,9 +149,9 @@ namespace CloverPitAllInOne.Patches
                     // unused in an earlier game doesn't carry over.
                     if (isNewGame)
                     {
-                        Features.Tab2MildCheatHelper.ClearSecondaryMemoryCard();
-                        Features.Tab2MildCheatHelper.FirstShopFreeItemAvailable = ModConfig.FirstShopOneItemFree != null && ModConfig.FirstShopOneItemFree.Value;
-                        if (Features.Tab2MildCheatHelper.FirstShopFreeItemAvailable)
+                        Features.MildCheatHelper.ClearSecondaryMemoryCard();
+                        Features.MildCheatHelper.FirstShopFreeItemAvailable = ModConfig.FirstShopOneItemFree != null && ModConfig.FirstShopOneItemFree.Value;
+                        if (Features.MildCheatHelper.FirstShopFreeItemAvailable)
                         {
                             // Cost texts were already built before this postfix, so they are
                             // refreshed to show the free price.
@@ -160,7 +160,7 @@ namespace CloverPitAllInOne.Patches
                     }
                     else
                     {
-                        Features.Tab2MildCheatHelper.FirstShopFreeItemAvailable = false;
+                        Features.MildCheatHelper.FirstShopFreeItemAvailable = false;
                     }
                 }
                 catch (Exception ex)
@@ -181,7 +181,7 @@ namespace CloverPitAllInOne.Patches
                     // offer applies only to real paid items.
                     if (__instance == null || __instance.isRefreshButton || __result <= BigInteger.Zero) return;
 
-                    if (Features.Tab2MildCheatHelper.FirstShopFreeItemAvailable && ModConfig.FirstShopOneItemFree != null && ModConfig.FirstShopOneItemFree.Value)
+                    if (Features.MildCheatHelper.FirstShopFreeItemAvailable && ModConfig.FirstShopOneItemFree != null && ModConfig.FirstShopOneItemFree.Value)
                     {
                         // Debt index 0 limits the free price to the first deadline's shop even if
                         // the flag was never cleared.
@@ -207,14 +207,14 @@ namespace CloverPitAllInOne.Patches
                 {
                     // Only a successful purchase of a non-reroll capsule uses up the offer; the
                     // refresh then restores normal prices on the remaining capsules.
-                    if (__result != StoreCapsuleScript.BuyResult.Yes || !Features.Tab2MildCheatHelper.FirstShopFreeItemAvailable) return;
+                    if (__result != StoreCapsuleScript.BuyResult.Yes || !Features.MildCheatHelper.FirstShopFreeItemAvailable) return;
 
                     StoreCapsuleScript sc = StoreCapsuleScript.GetStoreCapsuleById(id);
                     if (sc != null && !sc.isRefreshButton)
                     {
-                        Features.Tab2MildCheatHelper.FirstShopFreeItemAvailable = false;
+                        Features.MildCheatHelper.FirstShopFreeItemAvailable = false;
                         StoreCapsuleScript.RefreshCostTextAll();
-                        Features.Tab1RuntimeController.ShowToast("First Shop 1 Free Item used", 2.0f);
+                        Features.RuntimeController.ShowToast("First Shop 1 Free Item used", 2.0f);
                     }
                 }
                 catch (Exception ex)
@@ -233,9 +233,9 @@ namespace CloverPitAllInOne.Patches
                 {
                     // Runs before the restock, so a player-triggered reroll (neither the
                     // deadline's first restock nor a load from file) forfeits an unused free item.
-                    if (!isFirstRestockOfDeadline && !isLoadingFromFile && Features.Tab2MildCheatHelper.FirstShopFreeItemAvailable)
+                    if (!isFirstRestockOfDeadline && !isLoadingFromFile && Features.MildCheatHelper.FirstShopFreeItemAvailable)
                     {
-                        Features.Tab2MildCheatHelper.FirstShopFreeItemAvailable = false;
+                        Features.MildCheatHelper.FirstShopFreeItemAvailable = false;
                     }
                 }
                 catch (Exception ex)
@@ -335,11 +335,11 @@ namespace CloverPitAllInOne.Patches
                 {
                     // The else-if lets only one secondary card apply; BigInteger division
                     // truncates, so a debt of 7 becomes 3.
-                    if (Features.Tab2MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.InterestCharm))
+                    if (Features.MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.InterestCharm))
                     {
                         __result *= 2;
                     }
-                    else if (Features.Tab2MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.BlueCharm))
+                    else if (Features.MildCheatHelper.IsSecondaryCard(RunModifierScript.Identifier.BlueCharm))
                     {
                         __result /= 2;
                     }

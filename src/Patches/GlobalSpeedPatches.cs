@@ -27,7 +27,7 @@ internal static class GlobalSpeedPatches
         {
             try
             {
-                int mult = Phase3FunAndCapHelper.GetGlobalSpeedMultiplier();
+                int mult = FunAndCapHelper.GetGlobalSpeedMultiplier();
                 if (mult <= 1 || TickTimeRef == null)
                 {
                     return;

@@ -26,7 +26,7 @@ namespace CloverPitAllInOne.Patches
                     if (ModConfig.LockSeedEnabled != null && ModConfig.LockSeedEnabled.Value)
                     {
                         int seed;
-                        if (Tab2MildCheatHelper.TryParseSeedText(ModConfig.LockedSeedText?.Value, out seed))
+                        if (MildCheatHelper.TryParseSeedText(ModConfig.LockedSeedText?.Value, out seed))
                         {
                             GameplayData.SeedInitSpecific(seed);
                             Plugin.Log?.LogInfo($"[SeedLock] New run started with locked seed: {seed} ({GameplayData.SeedGetAsString()})");

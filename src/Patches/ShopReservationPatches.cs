@@ -23,7 +23,7 @@ namespace CloverPitAllInOne.Patches
             {
                 try
                 {
-                    if (isLoadingFromFile || Tab3HeavyCheatHelper.ReservedShopCharms.Count == 0)
+                    if (isLoadingFromFile || HeavyCheatHelper.ReservedShopCharms.Count == 0)
                     {
                         return;
                     }
@@ -45,7 +45,7 @@ namespace CloverPitAllInOne.Patches
 
                     int added = 0;
                     int reservedIndex = 0;
-                    while (reservedIndex < Tab3HeavyCheatHelper.ReservedShopCharms.Count)
+                    while (reservedIndex < HeavyCheatHelper.ReservedShopCharms.Count)
                     {
                         int targetSlot = -1;
                         // A slot qualifies only if it is still null and its capsule exists and is
@@ -65,19 +65,19 @@ namespace CloverPitAllInOne.Patches
                             break;
                         }
 
-                        PowerupScript.Identifier reservedId = Tab3HeavyCheatHelper.ReservedShopCharms[reservedIndex];
+                        PowerupScript.Identifier reservedId = HeavyCheatHelper.ReservedShopCharms[reservedIndex];
                         PowerupScript prefab = PowerupScript.GetPowerup_Quick(reservedId);
                         if (prefab == null)
                         {
                             // An identifier with no prefab is dropped without advancing the index,
                             // so the next entry slides into this position.
-                            Tab3HeavyCheatHelper.ReservedShopCharms.RemoveAt(reservedIndex);
+                            HeavyCheatHelper.ReservedShopCharms.RemoveAt(reservedIndex);
                             continue;
                         }
 
                         // A non-instant charm already equipped or in the drawer is skipped but
                         // kept queued, so a later restock can still place it.
-                        if (!prefab.IsInstantPowerup() && Tab3HeavyCheatHelper.IsCharmEquippedOrInDrawer(reservedId))
+                        if (!prefab.IsInstantPowerup() && HeavyCheatHelper.IsCharmEquippedOrInDrawer(reservedId))
                         {
                             reservedIndex++;
                             continue;
@@ -89,7 +89,7 @@ namespace CloverPitAllInOne.Patches
                         }
 
                         fixedPowerups[targetSlot] = prefab;
-                        Tab3HeavyCheatHelper.ReservedShopCharms.RemoveAt(reservedIndex);
+                        HeavyCheatHelper.ReservedShopCharms.RemoveAt(reservedIndex);
                         added++;
                     }
 
@@ -98,7 +98,7 @@ namespace CloverPitAllInOne.Patches
                     if (added > 0)
                     {
                         predeterminedPowerups = fixedPowerups;
-                        Tab1RuntimeController.ShowToast($"Spawned {added} reserved charm(s) in shop", 2.5f);
+                        RuntimeController.ShowToast($"Spawned {added} reserved charm(s) in shop", 2.5f);
                     }
                 }
                 catch (System.Exception e)

@@ -20,14 +20,14 @@ namespace CloverPitAllInOne.Patches
             {
                 try
                 {
-                    if (Tab3HeavyCheatHelper.Force666NextSpin)
+                    if (HeavyCheatHelper.Force666NextSpin)
                     {
                         // Only an updating query consumes the flag and shows the toast. A
                         // non-updating query still gets 3 but leaves the force armed.
                         if (updateValues)
                         {
-                            Tab3HeavyCheatHelper.Force666NextSpin = false;
-                            Tab1RuntimeController.ShowToast("Forced 666 triggered!", 2.5f);
+                            HeavyCheatHelper.Force666NextSpin = false;
+                            RuntimeController.ShowToast("Forced 666 triggered!", 2.5f);
                         }
                         __result = 3;
                         return;
@@ -56,7 +56,7 @@ namespace CloverPitAllInOne.Patches
                 {
                     // A pending force is excluded so the disable option doesn't override the
                     // booked spin while a forced 666 is waiting.
-                    if (ModConfig.Disable666 != null && ModConfig.Disable666.Value && !Tab3HeavyCheatHelper.Force666NextSpin)
+                    if (ModConfig.Disable666 != null && ModConfig.Disable666.Value && !HeavyCheatHelper.Force666NextSpin)
                     {
                         __result = -1;
                     }

@@ -22,16 +22,16 @@ namespace CloverPitAllInOne.Patches
                     if (kind == SymbolScript.Kind.Blank7Sided || kind == SymbolScript.Kind.Blank8Sided)
                         return;
 
-                    if (Tab3HeavyCheatHelper.ForcedHundredSymbol.HasValue)
+                    if (HeavyCheatHelper.ForcedHundredSymbol.HasValue)
                     {
                         // The forced symbol takes precedence over the zero list. Forcing one kind
                         // makes every other non-blank kind report 0, even kinds not in the zero
                         // list.
-                        __result = Tab3HeavyCheatHelper.ForcedHundredSymbol.Value == kind ? 100f : 0f;
+                        __result = HeavyCheatHelper.ForcedHundredSymbol.Value == kind ? 100f : 0f;
                         return;
                     }
 
-                    if (Tab3HeavyCheatHelper.ForcedZeroSymbols.Contains(kind))
+                    if (HeavyCheatHelper.ForcedZeroSymbols.Contains(kind))
                     {
                         __result = 0f;
                     }

@@ -257,7 +257,7 @@ namespace CloverPitAllInOne.UI
         private GUIStyle _textFieldStyle; // v1.6.0
 
         /// <summary>
-        /// Read in parallel with Tab3HeavyCheatHelper.EditableSymbols: entry i is the label of
+        /// Read in parallel with HeavyCheatHelper.EditableSymbols: entry i is the label of
         /// symbol i. The order must match, and this array needs at least as many entries as that
         /// one.
         /// </summary>
@@ -1190,7 +1190,7 @@ namespace CloverPitAllInOne.UI
         // プリセット 2 ボタン（快適設定 / テスト用）
         private void DrawPresetBar()
         {
-            // Comfort calls only ApplyPresetComfortOnly. Testing also tells Tab3HeavyCheatHelper
+            // Comfort calls only ApplyPresetComfortOnly. Testing also tells HeavyCheatHelper
             // that game over is now disabled, because the helper keeps its own state apart from
             // the config flag. Each preset shows a 3.5 s status and a 2.6 s toast.
             GUILayout.BeginHorizontal(GUILayout.Height(26f));
@@ -1201,7 +1201,7 @@ namespace CloverPitAllInOne.UI
             {
                 ModConfig.ApplyPresetComfortOnly();
                 SetStatus(Localization.T("preset.comfort_applied"), 3.5f);
-                Features.Tab1RuntimeController.ShowToast(Localization.T("preset.comfort"), 2.6f);
+                Features.RuntimeController.ShowToast(Localization.T("preset.comfort"), 2.6f);
             }
 
             GUILayout.Space(6f);
@@ -1211,9 +1211,9 @@ namespace CloverPitAllInOne.UI
             {
                 ModConfig.ApplyPresetTesting();
                 // テスト用プリセットはゲームオーバー無効化も ON に同期
-                Features.Tab3HeavyCheatHelper.OnDisableGameOverToggled(true);
+                Features.HeavyCheatHelper.OnDisableGameOverToggled(true);
                 SetStatus(Localization.T("preset.testing_applied"), 3.5f);
-                Features.Tab1RuntimeController.ShowToast(Localization.T("preset.testing"), 2.6f);
+                Features.RuntimeController.ShowToast(Localization.T("preset.testing"), 2.6f);
             }
 
             GUILayout.EndHorizontal();
@@ -1316,14 +1316,14 @@ namespace CloverPitAllInOne.UI
                     // debt index 0, no charms bought and no restocks done; otherwise the flag
                     // keeps its current value. Turning the option off always clears the flag.
                     if (newFirst && GameplayData.Instance != null && GameplayData.DebtIndexGet() == 0 && GameplayData.Stats_CharmsBought_Get() == 0 && GameplayData.Stats_RestocksPerformedGet() == 0)
-                    { Tab2MildCheatHelper.FirstShopFreeItemAvailable = true; }
-                    else if (!newFirst) { Tab2MildCheatHelper.FirstShopFreeItemAvailable = false; }
+                    { MildCheatHelper.FirstShopFreeItemAvailable = true; }
+                    else if (!newFirst) { MildCheatHelper.FirstShopFreeItemAvailable = false; }
                     if (StoreCapsuleScript.list != null && StoreCapsuleScript.list.Count > 0) { StoreCapsuleScript.RefreshCostTextAll(); }
                 }
                 // The availability line shows only while the option is on.
                 if (ModConfig.FirstShopOneItemFree.Value)
                 {
-                    GUILayout.Label(Localization.T(Tab2MildCheatHelper.FirstShopFreeItemAvailable ? "t2.shop.first_state_on" : "t2.shop.first_state_off"), _mutedLabelStyle);
+                    GUILayout.Label(Localization.T(MildCheatHelper.FirstShopFreeItemAvailable ? "t2.shop.first_state_on" : "t2.shop.first_state_off"), _mutedLabelStyle);
                 }
             });
 
@@ -1365,17 +1365,17 @@ namespace CloverPitAllInOne.UI
 
                 // The main card's name comes from the game only when run data exists. The
                 // secondary name is always taken from the helper's stored card.
-                string mainName = GameplayData.Instance != null ? Tab2MildCheatHelper.GetRunModifierDisplayName(GameplayData.RunModifier_GetCurrent()) : "-";
-                string secondaryName = Tab2MildCheatHelper.GetRunModifierDisplayName(Tab2MildCheatHelper.SecondaryMemoryCard);
+                string mainName = GameplayData.Instance != null ? MildCheatHelper.GetRunModifierDisplayName(GameplayData.RunModifier_GetCurrent()) : "-";
+                string secondaryName = MildCheatHelper.GetRunModifierDisplayName(MildCheatHelper.SecondaryMemoryCard);
 
                 GUILayout.BeginHorizontal();
                 GUILayout.Label(Localization.F("t2.cards.info", mainName, secondaryName), _labelStyle, GUILayout.ExpandWidth(true));
                 // Clear is disabled unless a secondary card is active. GUI.enabled goes back to
                 // true right after, so later controls are not greyed out.
-                GUI.enabled = Tab2MildCheatHelper.HasActiveSecondaryCard;
+                GUI.enabled = MildCheatHelper.HasActiveSecondaryCard;
                 if (GUILayout.Button(Localization.T("t2.cards.clear2"), _buttonStyle, GUILayout.Width(100f), GUILayout.Height(24f)))
                 {
-                    Tab2MildCheatHelper.ClearSecondaryMemoryCard();
+                    MildCheatHelper.ClearSecondaryMemoryCard();
                     SetStatus("Cleared 2nd memory card");
                 }
                 GUI.enabled = true;
@@ -1431,7 +1431,7 @@ namespace CloverPitAllInOne.UI
                 // The parsed value appears only when the lock is on and the helper can parse the
                 // text. Unparseable text shows nothing here.
                 int parsed;
-                if (ModConfig.LockSeedEnabled.Value && Tab2MildCheatHelper.TryParseSeedText(ModConfig.LockedSeedText.Value, out parsed))
+                if (ModConfig.LockSeedEnabled.Value && MildCheatHelper.TryParseSeedText(ModConfig.LockedSeedText.Value, out parsed))
                 {
                     GUILayout.Label(Localization.F("t2.seed.parsed", parsed), _mutedLabelStyle);
                 }
@@ -1442,7 +1442,7 @@ namespace CloverPitAllInOne.UI
         {
             // Read once per draw and captured by the card lambdas below, so all three cards agree
             // on whether a run is active.
-            bool inRun = Tab3HeavyCheatHelper.IsInRun();
+            bool inRun = HeavyCheatHelper.IsInRun();
 
             DrawCategoryCard(Localization.T("t3.charm.card"), () =>
             {
@@ -1467,7 +1467,7 @@ namespace CloverPitAllInOne.UI
                 GUILayout.EndHorizontal();
                 GUILayout.Space(4f);
 
-                var charms = Tab3HeavyCheatHelper.GetAllCharms();
+                var charms = HeavyCheatHelper.GetAllCharms();
                 // An empty charm list is treated the same as being outside a run.
                 if (!inRun || charms.Count == 0)
                 {
@@ -1497,8 +1497,8 @@ namespace CloverPitAllInOne.UI
 
                         showCount++;
                         // In the name suffix, the owned tag wins over the reserved tag.
-                        bool owned = Tab3HeavyCheatHelper.IsCharmEquippedOrInDrawer(info.Id);
-                        bool reserved = Tab3HeavyCheatHelper.ReservedShopCharms.Contains(info.Id);
+                        bool owned = HeavyCheatHelper.IsCharmEquippedOrInDrawer(info.Id);
+                        bool reserved = HeavyCheatHelper.ReservedShopCharms.Contains(info.Id);
 
                         GUILayout.BeginHorizontal();
                         string tag = owned ? Localization.T("t3.charm.owned_tag") : (reserved ? Localization.T("t3.charm.reserved_tag") : "");
@@ -1506,9 +1506,9 @@ namespace CloverPitAllInOne.UI
 
                         if (GUILayout.Button(Localization.C("t3.charm.reserve", "t3.charm.reserve_tip"), _buttonStyle, GUILayout.Width(94f), GUILayout.Height(22f)))
                         {
-                            string msg = Tab3HeavyCheatHelper.ReserveCharmForShop(info.Id);
+                            string msg = HeavyCheatHelper.ReserveCharmForShop(info.Id);
                             SetStatus(msg);
-                            Tab1RuntimeController.ShowToast(msg, 2.2f);
+                            RuntimeController.ShowToast(msg, 2.2f);
                         }
                         GUILayout.Space(4f);
                         // Instant charms get the trigger label and the rest get the give label.
@@ -1516,9 +1516,9 @@ namespace CloverPitAllInOne.UI
                         if (GUILayout.Button(Localization.C(info.IsInstant ? "t3.charm.trigger" : "t3.charm.give", "t3.charm.give_tip"),
                             _primaryButtonStyle, GUILayout.Width(82f), GUILayout.Height(22f)))
                         {
-                            string msg = Tab3HeavyCheatHelper.GiveCharmDirect(info.Id, true);
+                            string msg = HeavyCheatHelper.GiveCharmDirect(info.Id, true);
                             SetStatus(msg);
-                            Tab1RuntimeController.ShowToast(msg, 2.2f);
+                            RuntimeController.ShowToast(msg, 2.2f);
                         }
                         GUILayout.EndHorizontal();
                     }
@@ -1534,25 +1534,25 @@ namespace CloverPitAllInOne.UI
             });
 
             // The card header includes the current number of reserved charms.
-            DrawCategoryCard(Localization.F("t3.queue.card", Tab3HeavyCheatHelper.ReservedShopCharms.Count), () =>
+            DrawCategoryCard(Localization.F("t3.queue.card", HeavyCheatHelper.ReservedShopCharms.Count), () =>
             {
-                if (Tab3HeavyCheatHelper.ReservedShopCharms.Count == 0)
+                if (HeavyCheatHelper.ReservedShopCharms.Count == 0)
                 {
                     GUILayout.Label(Localization.T("t3.queue.empty"), _mutedLabelStyle);
                 }
                 else
                 {
-                    for (int i = 0; i < Tab3HeavyCheatHelper.ReservedShopCharms.Count; i++)
+                    for (int i = 0; i < HeavyCheatHelper.ReservedShopCharms.Count; i++)
                     {
-                        var id = Tab3HeavyCheatHelper.ReservedShopCharms[i];
+                        var id = HeavyCheatHelper.ReservedShopCharms[i];
                         GUILayout.BeginHorizontal();
-                        GUILayout.Label($"{i + 1}. {Tab3HeavyCheatHelper.GetCharmDisplayName(id)} ({id})", _labelStyle, GUILayout.ExpandWidth(true));
+                        GUILayout.Label($"{i + 1}. {HeavyCheatHelper.GetCharmDisplayName(id)} ({id})", _labelStyle, GUILayout.ExpandWidth(true));
                         if (GUILayout.Button(Localization.T("btn.remove"), _buttonStyle, GUILayout.Width(64f), GUILayout.Height(22f)))
                         {
                             // Removing an entry shifts the later ones, so the loop closes the row and
                             // stops at once instead of reading shifted indices. The queue is redrawn
                             // in full on the next frame.
-                            Tab3HeavyCheatHelper.RemoveReservationAt(i);
+                            HeavyCheatHelper.RemoveReservationAt(i);
                             GUILayout.EndHorizontal();
                             break;
                         }
@@ -1566,15 +1566,15 @@ namespace CloverPitAllInOne.UI
                 GUI.enabled = inRun;
                 if (GUILayout.Button(Localization.C("t3.queue.restock", "t3.queue.restock_tip"), _primaryButtonStyle, GUILayout.Height(26f), GUILayout.ExpandWidth(true)))
                 {
-                    string msg = Tab3HeavyCheatHelper.ForceRestockShopNow();
+                    string msg = HeavyCheatHelper.ForceRestockShopNow();
                     SetStatus(msg);
-                    Tab1RuntimeController.ShowToast(msg, 2.6f);
+                    RuntimeController.ShowToast(msg, 2.6f);
                 }
-                GUI.enabled = Tab3HeavyCheatHelper.ReservedShopCharms.Count > 0;
+                GUI.enabled = HeavyCheatHelper.ReservedShopCharms.Count > 0;
                 GUILayout.Space(6f);
                 if (GUILayout.Button(Localization.T("t3.queue.clear"), _buttonStyle, GUILayout.Width(120f), GUILayout.Height(26f)))
                 {
-                    Tab3HeavyCheatHelper.ClearReservations();
+                    HeavyCheatHelper.ClearReservations();
                     SetStatus("Queue cleared");
                 }
                 GUI.enabled = true;
@@ -1620,14 +1620,14 @@ namespace CloverPitAllInOne.UI
                 {
                     var entry = entries[i];
                     GUILayout.BeginHorizontal();
-                    GUILayout.Label($"[{entry.tag}] {Tab3HeavyCheatHelper.SafeGetPowerupDisplayName(entry.script)}", _labelStyle, GUILayout.ExpandWidth(true));
+                    GUILayout.Label($"[{entry.tag}] {HeavyCheatHelper.SafeGetPowerupDisplayName(entry.script)}", _labelStyle, GUILayout.ExpandWidth(true));
                     if (GUILayout.Button(Localization.T("btn.delete"), _dangerButtonStyle, GUILayout.Width(64f), GUILayout.Height(22f)))
                     {
                         // Deleting changes the lists read above, so the loop closes the row and
                         // stops after one deletion. The next frame rebuilds the entries.
-                        string msg = Tab3HeavyCheatHelper.RemoveCharmDirect(entry.script.identifier);
+                        string msg = HeavyCheatHelper.RemoveCharmDirect(entry.script.identifier);
                         SetStatus(msg);
-                        Tab1RuntimeController.ShowToast(msg, 2.0f);
+                        RuntimeController.ShowToast(msg, 2.0f);
                         GUILayout.EndHorizontal();
                         break;
                     }
@@ -1640,16 +1640,16 @@ namespace CloverPitAllInOne.UI
                 {
                     // Removes only the equipped normal charms. The result text goes to both the
                     // status line and a toast.
-                    string msg = Tab3HeavyCheatHelper.RemoveAllEquippedNormalCharms();
+                    string msg = HeavyCheatHelper.RemoveAllEquippedNormalCharms();
                     SetStatus(msg);
-                    Tab1RuntimeController.ShowToast(msg, 2.6f);
+                    RuntimeController.ShowToast(msg, 2.6f);
                 }
             });
         }
 
         private void DrawTab3SymbolsAnd666()
         {
-            bool inRun = Tab3HeavyCheatHelper.IsInRun();
+            bool inRun = HeavyCheatHelper.IsInRun();
 
             DrawCategoryCard(Localization.T("t3.sym.card"), () =>
             {
@@ -1662,15 +1662,15 @@ namespace CloverPitAllInOne.UI
                     // Each row reads the base weight and the effective percent from the helper.
                     // The 0% button is highlighted only when the symbol is forced to zero and is
                     // not also the forced-100% symbol.
-                    for (int i = 0; i < Tab3HeavyCheatHelper.EditableSymbols.Length; i++)
+                    for (int i = 0; i < HeavyCheatHelper.EditableSymbols.Length; i++)
                     {
-                        SymbolScript.Kind kind = Tab3HeavyCheatHelper.EditableSymbols[i];
+                        SymbolScript.Kind kind = HeavyCheatHelper.EditableSymbols[i];
                         string label = Localization.T(SymbolLocKeys[i]);
-                        float weight = Tab3HeavyCheatHelper.GetSymbolBaseWeight(kind);
-                        float percent = Tab3HeavyCheatHelper.GetSymbolEffectivePercent(kind);
+                        float weight = HeavyCheatHelper.GetSymbolBaseWeight(kind);
+                        float percent = HeavyCheatHelper.GetSymbolEffectivePercent(kind);
 
-                        bool isZero = Tab3HeavyCheatHelper.ForcedZeroSymbols.Contains(kind) && Tab3HeavyCheatHelper.ForcedHundredSymbol != kind;
-                        bool isHundred = Tab3HeavyCheatHelper.ForcedHundredSymbol.HasValue && Tab3HeavyCheatHelper.ForcedHundredSymbol.Value == kind;
+                        bool isZero = HeavyCheatHelper.ForcedZeroSymbols.Contains(kind) && HeavyCheatHelper.ForcedHundredSymbol != kind;
+                        bool isHundred = HeavyCheatHelper.ForcedHundredSymbol.HasValue && HeavyCheatHelper.ForcedHundredSymbol.Value == kind;
 
                         GUILayout.BeginHorizontal();
                         GUILayout.Label(label, _labelStyle, GUILayout.Width(86f));
@@ -1684,7 +1684,7 @@ namespace CloverPitAllInOne.UI
                         float next = GUILayout.HorizontalSlider(Mathf.Clamp(weight, 0f, 15.0f), 0f, 15.0f, GUILayout.ExpandWidth(true), GUILayout.Height(22f));
                         if (Mathf.Abs(next - Mathf.Clamp(weight, 0f, 15.0f)) > 0.02f)
                         {
-                            Tab3HeavyCheatHelper.SetSymbolWeight(kind, Mathf.Round(next * 10f) / 10f);
+                            HeavyCheatHelper.SetSymbolWeight(kind, Mathf.Round(next * 10f) / 10f);
                         }
 
                         GUILayout.Space(6f);
@@ -1692,12 +1692,12 @@ namespace CloverPitAllInOne.UI
                         // text it returns as the status.
                         if (GUILayout.Button(Localization.CText("0%", "t3.sym.zero_tip"), isZero ? _selectedOptionStyle : _buttonStyle, GUILayout.Width(46f), GUILayout.Height(23f)))
                         {
-                            SetStatus(Tab3HeavyCheatHelper.SetSymbolZero(kind, label));
+                            SetStatus(HeavyCheatHelper.SetSymbolZero(kind, label));
                         }
                         GUILayout.Space(3f);
                         if (GUILayout.Button(Localization.CText("100%", "t3.sym.hundred_tip"), isHundred ? _selectedOptionStyle : _primaryButtonStyle, GUILayout.Width(56f), GUILayout.Height(23f)))
                         {
-                            SetStatus(Tab3HeavyCheatHelper.SetSymbolHundred(kind, label));
+                            SetStatus(HeavyCheatHelper.SetSymbolHundred(kind, label));
                         }
                         GUILayout.EndHorizontal();
                     }
@@ -1707,9 +1707,9 @@ namespace CloverPitAllInOne.UI
                     // status and toast.
                     if (GUILayout.Button(Localization.T("t3.sym.reset"), _buttonStyle, GUILayout.Height(26f)))
                     {
-                        string msg = Tab3HeavyCheatHelper.ResetAllSymbolChances();
+                        string msg = HeavyCheatHelper.ResetAllSymbolChances();
                         SetStatus(msg);
-                        Tab1RuntimeController.ShowToast(msg, 2.6f);
+                        RuntimeController.ShowToast(msg, 2.6f);
                     }
                 }
             });
@@ -1721,18 +1721,18 @@ namespace CloverPitAllInOne.UI
                 DrawSubSeparator();
 
                 GUILayout.BeginHorizontal();
-                string stateText = Localization.T(Tab3HeavyCheatHelper.Force666NextSpin ? "t3.666.armed" : "t3.666.idle");
+                string stateText = Localization.T(HeavyCheatHelper.Force666NextSpin ? "t3.666.armed" : "t3.666.idle");
                 GUILayout.Label(Localization.F("t3.666.next_label", stateText), _labelStyle, GUILayout.ExpandWidth(true));
-                GUIStyle forceStyle = Tab3HeavyCheatHelper.Force666NextSpin ? _dangerButtonStyle : _primaryButtonStyle;
+                GUIStyle forceStyle = HeavyCheatHelper.Force666NextSpin ? _dangerButtonStyle : _primaryButtonStyle;
                 // Flips the force flag. When armed, the button shows the cancel label in the
                 // danger style; when idle, the force label in the primary style. The status text
                 // reports the new state.
-                if (GUILayout.Button(Localization.C(Tab3HeavyCheatHelper.Force666NextSpin ? "t3.666.cancel_btn" : "t3.666.force_btn", "t3.666.force_tip"), forceStyle, GUILayout.Width(165f), GUILayout.Height(26f)))
+                if (GUILayout.Button(Localization.C(HeavyCheatHelper.Force666NextSpin ? "t3.666.cancel_btn" : "t3.666.force_btn", "t3.666.force_tip"), forceStyle, GUILayout.Width(165f), GUILayout.Height(26f)))
                 {
-                    Tab3HeavyCheatHelper.Force666NextSpin = !Tab3HeavyCheatHelper.Force666NextSpin;
-                    string msg = Tab3HeavyCheatHelper.Force666NextSpin ? "Forced 666 armed for next spin" : "Forced 666 cancelled";
+                    HeavyCheatHelper.Force666NextSpin = !HeavyCheatHelper.Force666NextSpin;
+                    string msg = HeavyCheatHelper.Force666NextSpin ? "Forced 666 armed for next spin" : "Forced 666 cancelled";
                     SetStatus(msg);
-                    Tab1RuntimeController.ShowToast(msg, 2.6f);
+                    RuntimeController.ShowToast(msg, 2.6f);
                 }
                 GUILayout.EndHorizontal();
             });
@@ -1740,7 +1740,7 @@ namespace CloverPitAllInOne.UI
 
         private void DrawTab3CurrencyProgressSurvival()
         {
-            bool inRun = Tab3HeavyCheatHelper.IsInRun();
+            bool inRun = HeavyCheatHelper.IsInRun();
 
             DrawCategoryCard(Localization.T("t3.cur.card"), () =>
             {
@@ -1770,18 +1770,18 @@ namespace CloverPitAllInOne.UI
                     // fixed BigInteger amounts of 1,000, 100,000, 100,000,000 and
                     // 1,000,000,000,000, the last as a long literal because it does not fit in an
                     // int.
-                    string msg = Tab3HeavyCheatHelper.AddCoins(ModConfig.CoinAddAmountText.Value);
+                    string msg = HeavyCheatHelper.AddCoins(ModConfig.CoinAddAmountText.Value);
                     SetStatus(msg);
-                    Tab1RuntimeController.ShowToast(msg, 2f);
+                    RuntimeController.ShowToast(msg, 2f);
                 }
                 GUILayout.EndHorizontal();
 
                 GUILayout.Space(2f);
                 GUILayout.BeginHorizontal();
-                if (GUILayout.Button("+1K", _buttonStyle, GUILayout.Height(23f))) { SetStatus(Tab3HeavyCheatHelper.AddCoins(new BigInteger(1000))); }
-                if (GUILayout.Button("+100K", _buttonStyle, GUILayout.Height(23f))) { SetStatus(Tab3HeavyCheatHelper.AddCoins(new BigInteger(100000))); }
-                if (GUILayout.Button("+100M", _buttonStyle, GUILayout.Height(23f))) { SetStatus(Tab3HeavyCheatHelper.AddCoins(new BigInteger(100000000))); }
-                if (GUILayout.Button("+1T", _buttonStyle, GUILayout.Height(23f))) { SetStatus(Tab3HeavyCheatHelper.AddCoins(new BigInteger(1000000000000L))); }
+                if (GUILayout.Button("+1K", _buttonStyle, GUILayout.Height(23f))) { SetStatus(HeavyCheatHelper.AddCoins(new BigInteger(1000))); }
+                if (GUILayout.Button("+100K", _buttonStyle, GUILayout.Height(23f))) { SetStatus(HeavyCheatHelper.AddCoins(new BigInteger(100000))); }
+                if (GUILayout.Button("+100M", _buttonStyle, GUILayout.Height(23f))) { SetStatus(HeavyCheatHelper.AddCoins(new BigInteger(100000000))); }
+                if (GUILayout.Button("+1T", _buttonStyle, GUILayout.Height(23f))) { SetStatus(HeavyCheatHelper.AddCoins(new BigInteger(1000000000000L))); }
                 GUILayout.EndHorizontal();
                 DrawSubSeparator();
 
@@ -1797,19 +1797,19 @@ namespace CloverPitAllInOne.UI
                 GUI.enabled = inRun;
                 if (GUILayout.Button(Localization.C("t3.cur.ticket_add", "t3.cur.ticket_tip"), _primaryButtonStyle, GUILayout.Width(110f), GUILayout.Height(24f)))
                 {
-                    string msg = Tab3HeavyCheatHelper.AddTickets(ModConfig.TicketAddAmountText.Value);
+                    string msg = HeavyCheatHelper.AddTickets(ModConfig.TicketAddAmountText.Value);
                     SetStatus(msg);
-                    Tab1RuntimeController.ShowToast(msg, 2f);
+                    RuntimeController.ShowToast(msg, 2f);
                 }
                 GUILayout.EndHorizontal();
 
                 GUILayout.Space(2f);
                 GUILayout.BeginHorizontal();
                 // Quick ticket amounts are passed as long values.
-                if (GUILayout.Button("+1", _buttonStyle, GUILayout.Height(23f))) { SetStatus(Tab3HeavyCheatHelper.AddTickets(1L)); }
-                if (GUILayout.Button("+5", _buttonStyle, GUILayout.Height(23f))) { SetStatus(Tab3HeavyCheatHelper.AddTickets(5L)); }
-                if (GUILayout.Button("+20", _buttonStyle, GUILayout.Height(23f))) { SetStatus(Tab3HeavyCheatHelper.AddTickets(20L)); }
-                if (GUILayout.Button("+100", _buttonStyle, GUILayout.Height(23f))) { SetStatus(Tab3HeavyCheatHelper.AddTickets(100L)); }
+                if (GUILayout.Button("+1", _buttonStyle, GUILayout.Height(23f))) { SetStatus(HeavyCheatHelper.AddTickets(1L)); }
+                if (GUILayout.Button("+5", _buttonStyle, GUILayout.Height(23f))) { SetStatus(HeavyCheatHelper.AddTickets(5L)); }
+                if (GUILayout.Button("+20", _buttonStyle, GUILayout.Height(23f))) { SetStatus(HeavyCheatHelper.AddTickets(20L)); }
+                if (GUILayout.Button("+100", _buttonStyle, GUILayout.Height(23f))) { SetStatus(HeavyCheatHelper.AddTickets(100L)); }
                 GUILayout.EndHorizontal();
                 GUI.enabled = true;
             });
@@ -1826,7 +1826,7 @@ namespace CloverPitAllInOne.UI
                     ModConfig.NoRedButtonCooldown.Value = newNoCd;
                     if (newNoCd && inRun)
                     {
-                        Tab3HeavyCheatHelper.ResetAllRedButtonChargesNow();
+                        HeavyCheatHelper.ResetAllRedButtonChargesNow();
                     }
                 }
                 // From here, GUI.enabled stays tied to inRun through the recharge, spin, round and
@@ -1834,9 +1834,9 @@ namespace CloverPitAllInOne.UI
                 GUI.enabled = inRun;
                 if (GUILayout.Button(Localization.T("t3.prog.recharge"), _buttonStyle, GUILayout.Width(105f), GUILayout.Height(24f)))
                 {
-                    string msg = Tab3HeavyCheatHelper.ResetAllRedButtonChargesNow();
+                    string msg = HeavyCheatHelper.ResetAllRedButtonChargesNow();
                     SetStatus(msg);
-                    Tab1RuntimeController.ShowToast(msg, 2f);
+                    RuntimeController.ShowToast(msg, 2f);
                 }
                 GUILayout.EndHorizontal();
                 DrawSubSeparator();
@@ -1844,18 +1844,18 @@ namespace CloverPitAllInOne.UI
                 GUILayout.BeginHorizontal();
                 // Spins and rounds show "-" outside a run.
                 GUILayout.Label(Localization.F("t3.prog.spins", inRun ? GameplayData.SpinsLeftGet().ToString() : "-"), _labelStyle, GUILayout.Width(140f));
-                if (GUILayout.Button("+1", _buttonStyle, GUILayout.Height(24f))) { SetStatus(Tab3HeavyCheatHelper.AddSpinsLeft(1)); }
-                if (GUILayout.Button("+5", _buttonStyle, GUILayout.Height(24f))) { SetStatus(Tab3HeavyCheatHelper.AddSpinsLeft(5)); }
-                if (GUILayout.Button("+10", _buttonStyle, GUILayout.Height(24f))) { SetStatus(Tab3HeavyCheatHelper.AddSpinsLeft(10)); }
-                if (GUILayout.Button("+50", _buttonStyle, GUILayout.Height(24f))) { SetStatus(Tab3HeavyCheatHelper.AddSpinsLeft(50)); }
+                if (GUILayout.Button("+1", _buttonStyle, GUILayout.Height(24f))) { SetStatus(HeavyCheatHelper.AddSpinsLeft(1)); }
+                if (GUILayout.Button("+5", _buttonStyle, GUILayout.Height(24f))) { SetStatus(HeavyCheatHelper.AddSpinsLeft(5)); }
+                if (GUILayout.Button("+10", _buttonStyle, GUILayout.Height(24f))) { SetStatus(HeavyCheatHelper.AddSpinsLeft(10)); }
+                if (GUILayout.Button("+50", _buttonStyle, GUILayout.Height(24f))) { SetStatus(HeavyCheatHelper.AddSpinsLeft(50)); }
                 GUILayout.EndHorizontal();
 
                 GUILayout.Space(3f);
                 GUILayout.BeginHorizontal();
                 GUILayout.Label(Localization.F("t3.prog.rounds", inRun ? GameplayData.RoundsLeftToDeadline().ToString() : "-"), _labelStyle, GUILayout.Width(140f));
-                if (GUILayout.Button("+1", _buttonStyle, GUILayout.Height(24f))) { SetStatus(Tab3HeavyCheatHelper.AddRoundsLeft(1)); }
-                if (GUILayout.Button("+3", _buttonStyle, GUILayout.Height(24f))) { SetStatus(Tab3HeavyCheatHelper.AddRoundsLeft(3)); }
-                if (GUILayout.Button("+10", _buttonStyle, GUILayout.Height(24f))) { SetStatus(Tab3HeavyCheatHelper.AddRoundsLeft(10)); }
+                if (GUILayout.Button("+1", _buttonStyle, GUILayout.Height(24f))) { SetStatus(HeavyCheatHelper.AddRoundsLeft(1)); }
+                if (GUILayout.Button("+3", _buttonStyle, GUILayout.Height(24f))) { SetStatus(HeavyCheatHelper.AddRoundsLeft(3)); }
+                if (GUILayout.Button("+10", _buttonStyle, GUILayout.Height(24f))) { SetStatus(HeavyCheatHelper.AddRoundsLeft(10)); }
                 GUILayout.EndHorizontal();
                 DrawSubSeparator();
 
@@ -1864,9 +1864,9 @@ namespace CloverPitAllInOne.UI
                 if (GUILayout.Button(Localization.CText(repayText, "t3.prog.clear_debt_tip"),
                     _dangerButtonStyle, GUILayout.Height(32f)))
                 {
-                    string msg = Tab3HeavyCheatHelper.InstantClearCurrentDebt();
+                    string msg = HeavyCheatHelper.InstantClearCurrentDebt();
                     SetStatus(msg);
-                    Tab1RuntimeController.ShowToast(msg, 2.6f);
+                    RuntimeController.ShowToast(msg, 2.6f);
                 }
                 GUI.enabled = true;
             });
@@ -1880,7 +1880,7 @@ namespace CloverPitAllInOne.UI
                 if (next != enabled)
                 {
                     ModConfig.DisableGameOver.Value = next;
-                    Tab3HeavyCheatHelper.OnDisableGameOverToggled(next);
+                    HeavyCheatHelper.OnDisableGameOverToggled(next);
                     SetStatus("Disable Game Over: " + (next ? "ON" : "OFF"));
                 }
             });
@@ -1889,7 +1889,7 @@ namespace CloverPitAllInOne.UI
         // 通貨上限カード
         private void DrawTab3CurrencyCapsCard()
         {
-            bool inRun = Tab3HeavyCheatHelper.IsInRun();
+            bool inRun = HeavyCheatHelper.IsInRun();
 
             DrawCategoryCard(Localization.T("p3.cap.card"), () =>
             {
@@ -1907,10 +1907,10 @@ namespace CloverPitAllInOne.UI
                 // Coins are set through SetMaxSafeCoins with 100 or 300. Tickets are set to 10^14
                 // or 9×10^18, the second just under long.MaxValue (about 9.22×10^18). All four
                 // buttons need a run.
-                if (GUILayout.Button(Localization.T("p3.cap.btn_c100"), _buttonStyle, GUILayout.Height(24f))) { SetStatus(Phase3FunAndCapHelper.SetMaxSafeCoins(100), 3.5f); }
-                if (GUILayout.Button(Localization.T("p3.cap.btn_c300"), _primaryButtonStyle, GUILayout.Height(24f))) { SetStatus(Phase3FunAndCapHelper.SetMaxSafeCoins(300), 3.5f); }
-                if (GUILayout.Button(Localization.T("p3.cap.btn_t14"), _buttonStyle, GUILayout.Height(24f))) { SetStatus(Phase3FunAndCapHelper.SetMaxSafeTickets(100000000000000L), 3.5f); }
-                if (GUILayout.Button(Localization.T("p3.cap.btn_tmax"), _primaryButtonStyle, GUILayout.Height(24f))) { SetStatus(Phase3FunAndCapHelper.SetMaxSafeTickets(9000000000000000000L), 3.5f); }
+                if (GUILayout.Button(Localization.T("p3.cap.btn_c100"), _buttonStyle, GUILayout.Height(24f))) { SetStatus(FunAndCapHelper.SetMaxSafeCoins(100), 3.5f); }
+                if (GUILayout.Button(Localization.T("p3.cap.btn_c300"), _primaryButtonStyle, GUILayout.Height(24f))) { SetStatus(FunAndCapHelper.SetMaxSafeCoins(300), 3.5f); }
+                if (GUILayout.Button(Localization.T("p3.cap.btn_t14"), _buttonStyle, GUILayout.Height(24f))) { SetStatus(FunAndCapHelper.SetMaxSafeTickets(100000000000000L), 3.5f); }
+                if (GUILayout.Button(Localization.T("p3.cap.btn_tmax"), _primaryButtonStyle, GUILayout.Height(24f))) { SetStatus(FunAndCapHelper.SetMaxSafeTickets(9000000000000000000L), 3.5f); }
                 GUILayout.EndHorizontal();
 
                 GUILayout.Space(3f);
@@ -1918,9 +1918,9 @@ namespace CloverPitAllInOne.UI
                 // toast.
                 if (GUILayout.Button(Localization.T("p3.cap.btn_repair"), _buttonStyle, GUILayout.Height(24f)))
                 {
-                    string msg = Phase3FunAndCapHelper.RunCurrencySanityCheckAndRepair();
+                    string msg = FunAndCapHelper.RunCurrencySanityCheckAndRepair();
                     SetStatus(msg, 3.5f);
-                    Tab1RuntimeController.ShowToast(msg, 2.6f);
+                    RuntimeController.ShowToast(msg, 2.6f);
                 }
                 GUI.enabled = true;
             });
@@ -1928,7 +1928,7 @@ namespace CloverPitAllInOne.UI
         private void DrawTab3BuildPresets()
         {
             // Read once per draw. Saving needs a run and at least one equipped normal charm.
-            bool inRun = Tab3HeavyCheatHelper.IsInRun();
+            bool inRun = HeavyCheatHelper.IsInRun();
             int equippedCount = PowerupScript.list_EquippedNormal != null ? PowerupScript.list_EquippedNormal.Count : 0;
 
             DrawCategoryCard(Localization.T("t3.build.save_card"), () =>
@@ -1948,7 +1948,7 @@ namespace CloverPitAllInOne.UI
                     // status and the toast.
                     string msg = BuildPresetManager.SaveCurrentBuild(_buildPresetNameInput);
                     SetStatus(msg);
-                    Tab1RuntimeController.ShowToast(msg, 2.6f);
+                    RuntimeController.ShowToast(msg, 2.6f);
                 }
                 GUI.enabled = true;
                 GUILayout.EndHorizontal();
@@ -1982,7 +1982,7 @@ namespace CloverPitAllInOne.UI
                         {
                             if (c > 0) names += ", ";
                             PowerupScript.Identifier ident;
-                            names += System.Enum.TryParse<PowerupScript.Identifier>(preset.Charms[c].Id, out ident) ? Tab3HeavyCheatHelper.GetCharmDisplayName(ident) : preset.Charms[c].Id;
+                            names += System.Enum.TryParse<PowerupScript.Identifier>(preset.Charms[c].Id, out ident) ? HeavyCheatHelper.GetCharmDisplayName(ident) : preset.Charms[c].Id;
                         }
                         if (preset.Charms.Count > shown) names += $" +{preset.Charms.Count - shown}";
                         GUILayout.Label(names, _mutedLabelStyle);
@@ -1994,7 +1994,7 @@ namespace CloverPitAllInOne.UI
                         {
                             string msg = BuildPresetManager.LoadBuild(preset.Name);
                             SetStatus(msg);
-                            Tab1RuntimeController.ShowToast(msg, 2.6f);
+                            RuntimeController.ShowToast(msg, 2.6f);
                         }
                         GUI.enabled = true;
                         GUILayout.Space(4f);
@@ -2033,7 +2033,7 @@ namespace CloverPitAllInOne.UI
 
                 // The highlight uses the helper's current multiplier rather than the config level.
                 // The buttons store 1, 2 or 4 in GlobalSpeedLevel.
-                int currentGlobal = Phase3FunAndCapHelper.GetGlobalSpeedMultiplier();
+                int currentGlobal = FunAndCapHelper.GetGlobalSpeedMultiplier();
                 GUILayout.BeginHorizontal();
                 GUILayout.Label(Localization.C("p3.global.label", "p3.global.tip"), _labelStyle, GUILayout.Width(115f));
                 DrawOptionButton(new GUIContent("1x", Localization.T("p3.global.tip")), currentGlobal == 1, () => { ModConfig.GlobalSpeedLevel.Value = 1; });
@@ -2064,9 +2064,9 @@ namespace CloverPitAllInOne.UI
                 // The helper's returned text goes to both status and toast.
                 if (GUILayout.Button(Localization.C("p3.warp.btn", "p3.warp.tip"), _primaryButtonStyle, GUILayout.Height(28f)))
                 {
-                    string msg = Phase3FunAndCapHelper.WarpToPostDoorControlPoint();
+                    string msg = FunAndCapHelper.WarpToPostDoorControlPoint();
                     SetStatus(msg);
-                    Tab1RuntimeController.ShowToast(msg, 2.6f);
+                    RuntimeController.ShowToast(msg, 2.6f);
                 }
             });
 

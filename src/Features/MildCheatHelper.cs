@@ -8,7 +8,7 @@ using CloverPitAllInOne.Config;
 
 namespace CloverPitAllInOne.Features
 {
-    public static class Tab2MildCheatHelper
+    public static class MildCheatHelper
     {
         /// <summary>Set when a new game opens its first shop with the option on; cleared by the first purchase or a manual restock.</summary>
         public static bool FirstShopFreeItemAvailable { get; set; }

@@ -14,7 +14,7 @@ using CloverPitAllInOne.UI;
 
 namespace CloverPitAllInOne.Features
 {
-    public static class Tab3HeavyCheatHelper
+    public static class HeavyCheatHelper
     {
         public sealed class CharmInfo
         {
@@ -409,7 +409,7 @@ namespace CloverPitAllInOne.Features
             Plugin.Log?.LogInfo("[DisableGameOver] " + (enabled ? "ON" : "OFF"));
             if (enabled && !PatchManager.IsModulePatched("DisableGameOver"))
             {
-                Tab1RuntimeController.ShowToast(Localization.T("t3.msg.god_restart"), 3f);
+                RuntimeController.ShowToast(Localization.T("t3.msg.god_restart"), 3f);
             }
         }
     }

@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace CloverPitAllInOne.Features
 {
-    public class Tab1RuntimeController : MonoBehaviour
+    public class RuntimeController : MonoBehaviour
     {
         private static string _toastMessage = "";
         private static float _toastExpireTime = -1f;
@@ -26,7 +26,7 @@ namespace CloverPitAllInOne.Features
         {
             if (ModConfig.GlobalSpeedKey != null && !ModMenuUI.IsRebindingAnyKey && ModConfig.GlobalSpeedKey.Value.IsDown())
             {
-                Phase3FunAndCapHelper.CycleGlobalSpeed();
+                FunAndCapHelper.CycleGlobalSpeed();
             }
         }
 

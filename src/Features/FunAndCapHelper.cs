@@ -18,7 +18,7 @@ namespace CloverPitAllInOne.Features
     /// 通貨の数値境界防御（CurrencyGuard）を敷く。
     /// 値は BigInteger、表示は ToStringSmart、浮動小数点は NaN/Infinity を除去。
     /// </summary>
-    public static class Phase3FunAndCapHelper
+    public static class FunAndCapHelper
     {
         /// <summary>
         /// Counts SanitizeFloat resets since load. Nothing shown resets it.
@@ -53,7 +53,7 @@ namespace CloverPitAllInOne.Features
 
             Config.ModConfig.GlobalSpeedLevel.Value = next;
             // The toast shows the new multiplier.
-            Tab1RuntimeController.ShowToast(Localization.F("p3.global_speed_toast", next), 2f);
+            RuntimeController.ShowToast(Localization.F("p3.global_speed_toast", next), 2f);
         }
 
         // -------------------------
@@ -95,7 +95,7 @@ namespace CloverPitAllInOne.Features
                 AbnormalResetsTriggered++;
                 Plugin.Log?.LogWarning(string.Format(
                     "[CurrencyGuard] Abnormal float detected on {0} ({1}); auto-reset to {2}.", label, val, fallback));
-                Tab1RuntimeController.ShowToast(Localization.F("p3.cap.reset_toast", label), 3f);
+                RuntimeController.ShowToast(Localization.F("p3.cap.reset_toast", label), 3f);
                 return fallback;
             }
             return Mathf.Clamp(val, min, max);
@@ -106,7 +106,7 @@ namespace CloverPitAllInOne.Features
         // -------------------------
         public static string SetMaxSafeCoins(int exponent)
         {
-            if (!Tab3HeavyCheatHelper.IsInRun())
+            if (!HeavyCheatHelper.IsInRun())
             {
                 return Localization.T("common.not_in_run");
             }
@@ -129,7 +129,7 @@ namespace CloverPitAllInOne.Features
 
         public static string SetMaxSafeTickets(long amount)
         {
-            if (!Tab3HeavyCheatHelper.IsInRun())
+            if (!HeavyCheatHelper.IsInRun())
             {
                 return Localization.T("common.not_in_run");
             }
@@ -142,7 +142,7 @@ namespace CloverPitAllInOne.Features
 
         public static string RunCurrencySanityCheckAndRepair()
         {
-            if (!Tab3HeavyCheatHelper.IsInRun())
+            if (!HeavyCheatHelper.IsInRun())
             {
                 return Localization.T("common.not_in_run");
             }
