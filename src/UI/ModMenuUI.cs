@@ -73,7 +73,7 @@ namespace CloverPitAllInOne.UI
         private string _hoverTooltip = "";
 
         /// <summary>
-        /// DrawTab3Charms checks only the values 1, 2 and 3. Any other value, including 0, applies
+        /// DrawCharms checks only the values 1, 2 and 3. Any other value, including 0, applies
         /// no category filter.
         /// </summary>
         private int _charmCategoryFilter; // 0=All,1=Normal,2=Instant,3=Skeleton
@@ -1240,35 +1240,35 @@ namespace CloverPitAllInOne.UI
             switch (subTab)
             {
                 case 0:
-                    DrawTab3MoveAndFun();
-                    DrawTab3CurrencyCapsCard();
+                    DrawMoveAndFun();
+                    DrawCurrencyCapsCard();
                     break;
                 case 1:
-                    DrawTab3Charms();
+                    DrawCharms();
                     break;
                 case 2:
-                    DrawTab3SymbolsAnd666();
+                    DrawSymbolsAnd666();
                     break;
                 case 3:
-                    DrawTab3CurrencyProgressSurvival();
+                    DrawCurrencyProgressSurvival();
                     break;
                 case 4:
-                    DrawTab2ShopSlotsDebt();
-                    DrawTab2LuckCard();
-                    DrawTab2CardsAndSeed();
+                    DrawShopSlotsDebt();
+                    DrawLuckCard();
+                    DrawCardsAndSeed();
                     break;
                 default:
-                    DrawTab3BuildPresets();
+                    DrawBuildPresets();
                     break;
             }
         }
 
-#region Tab2/Tab3
+#region Sandbox sub-tabs
 
         /// <summary>
         /// Three cards: charm slot offset, shop pricing toggles and debt multiplier.
         /// </summary>
-        private void DrawTab2ShopSlotsDebt()
+        private void DrawShopSlotsDebt()
         {
             DrawCategoryCard(Localization.T("t2.slots.card"), () =>
             {
@@ -1340,7 +1340,7 @@ namespace CloverPitAllInOne.UI
             });
         }
 
-        private void DrawTab2LuckCard()
+        private void DrawLuckCard()
         {
             // Base, store and activation luck share the 0.5..5.0 range, the same 0.05 snapping and
             // a reset value of 1.0.
@@ -1354,7 +1354,7 @@ namespace CloverPitAllInOne.UI
             });
         }
 
-        private void DrawTab2CardsAndSeed()
+        private void DrawCardsAndSeed()
         {
             DrawCategoryCard(Localization.T("t2.cards.card"), () =>
             {
@@ -1438,7 +1438,7 @@ namespace CloverPitAllInOne.UI
             });
         }
 
-        private void DrawTab3Charms()
+        private void DrawCharms()
         {
             // Read once per draw and captured by the card lambdas below, so all three cards agree
             // on whether a run is active.
@@ -1647,7 +1647,7 @@ namespace CloverPitAllInOne.UI
             });
         }
 
-        private void DrawTab3SymbolsAnd666()
+        private void DrawSymbolsAnd666()
         {
             bool inRun = HeavyCheatHelper.IsInRun();
 
@@ -1738,7 +1738,7 @@ namespace CloverPitAllInOne.UI
             });
         }
 
-        private void DrawTab3CurrencyProgressSurvival()
+        private void DrawCurrencyProgressSurvival()
         {
             bool inRun = HeavyCheatHelper.IsInRun();
 
@@ -1887,7 +1887,7 @@ namespace CloverPitAllInOne.UI
         }
 
         // 通貨上限カード
-        private void DrawTab3CurrencyCapsCard()
+        private void DrawCurrencyCapsCard()
         {
             bool inRun = HeavyCheatHelper.IsInRun();
 
@@ -1925,7 +1925,7 @@ namespace CloverPitAllInOne.UI
                 GUI.enabled = true;
             });
         }
-        private void DrawTab3BuildPresets()
+        private void DrawBuildPresets()
         {
             // Read once per draw. Saving needs a run and at least one equipped normal charm.
             bool inRun = HeavyCheatHelper.IsInRun();
@@ -2018,9 +2018,9 @@ namespace CloverPitAllInOne.UI
         }
 #endregion
 
-#region Tab3 Move & Fun — move / speed / post-door / warp / jump / low gravity
+#region Move & Fun — move / speed / post-door / warp / jump / low gravity
 
-        private void DrawTab3MoveAndFun()
+        private void DrawMoveAndFun()
         {
             DrawCategoryCard(Localization.T("p3.move.card"), () =>
             {
