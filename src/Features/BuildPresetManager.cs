@@ -17,7 +17,7 @@ using UnityEngine;
 namespace CloverPitAllInOne.Features
 {
     /// <summary>
-    /// 3H) ビルド・プリセット保存/読込。
+    /// ビルド・プリセット保存/読込。
     /// 保存先は BepInEx/config/CloverPitAllInOne_Builds.json。
     /// 装備中の通常チャームとその修飾子を保存し、ラン開始後に再現する。
     /// 追加依存ゼロの自前JSON（読み書き対称・このスキーマ専用の読取）。

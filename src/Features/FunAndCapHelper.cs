@@ -14,7 +14,7 @@ using UnityEngine;
 namespace CloverPitAllInOne.Features
 {
     /// <summary>
-    /// Phase 3 共通ヘルパー。3A/3C は進行不能・データ破損を防ぐため
+    /// 共通ヘルパー。進行不能・データ破損を防ぐため
     /// 通貨の数値境界防御（CurrencyGuard）を敷く。
     /// 値は BigInteger、表示は ToStringSmart、浮動小数点は NaN/Infinity を除去。
     /// </summary>
@@ -26,7 +26,7 @@ namespace CloverPitAllInOne.Features
         public static int AbnormalResetsTriggered { get; private set; } = 0;
 
         // -------------------------
-        // 3A: ゲーム速度フリップ倍率（1x / 2x / 4x）
+        // ゲーム速度フリップ倍率（1x / 2x / 4x）
         // -------------------------
         public static int GetGlobalSpeedMultiplier()
         {
@@ -57,7 +57,7 @@ namespace CloverPitAllInOne.Features
         }
 
         // -------------------------
-        // 3C: 入力バリデーション用の安全値定数・クランプ
+        // 入力バリデーション用の安全値定数・クランプ
         // -------------------------
         // 10^300
         public static readonly BigInteger SafeMaxCoins = BigInteger.Pow(10, 300);
@@ -102,7 +102,7 @@ namespace CloverPitAllInOne.Features
         }
 
         // -------------------------
-        // 3C: アクション
+        // アクション
         // -------------------------
         public static string SetMaxSafeCoins(int exponent)
         {
@@ -201,7 +201,7 @@ namespace CloverPitAllInOne.Features
         }
 
         // -------------------------
-        // 3B補足: エンディングエリアの制御地点へのデバッグ用ワープ
+        // エンディングエリアの制御地点へのデバッグ用ワープ
         // -------------------------
         public static string WarpToPostDoorControlPoint()
         {

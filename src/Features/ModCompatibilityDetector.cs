@@ -16,7 +16,7 @@ using UnityEngine;
 namespace CloverPitAllInOne.Features
 {
     /// <summary>
-    /// 3J) 追加Mod競合検知。
+    /// 追加Mod競合検知。
     /// 導入済みの他BepInExプラグインをGUIDと名前のキーワード照合で検知し、カテゴリごとに記録する。
     ///  ・導入確認は BepInEx.Bootstrap.Chainloader.PluginInfos の読み取りのみ
     ///  ・他Modを沈黙破壊しない：無効化した機能と検知したModの名前・GUIDをログに明記する
@@ -94,7 +94,7 @@ namespace CloverPitAllInOne.Features
             AutoPickConflictModName = "";
             HasScanned = true;
 
-            // 3N2) 「他Mod競合時の自動無効化」設定がOFFなら走査しない。
+            // 「他Mod競合時の自動無効化」設定がOFFなら走査しない。
             if (Config.ModConfig.AutoDetectConflictingMods != null
                 && !Config.ModConfig.AutoDetectConflictingMods.Value)
             {

@@ -19,7 +19,7 @@ using BigInteger = System.Numerics.BigInteger;
 namespace CloverPitAllInOne.UI
 {
     /// <summary>
-    /// v2.0.0 — 左サイドバー + 右サブタブ UI
+    /// 左サイドバー + 右サブタブ UI
     /// [Sandbox] サイドバー / 表示言語切替（Auto・English・日本語） / フォントサイズ＋ウィンドウ位置の保存
     /// </summary>
     public class ModMenuUI : MonoBehaviour
@@ -88,7 +88,7 @@ namespace CloverPitAllInOne.UI
         /// </summary>
         private Vector2 _charmListScroll;
 
-        // v1.5.0 Build Presets
+        // Build Presets
         private string _buildPresetNameInput = "";
 
         /// <summary>
@@ -188,36 +188,36 @@ namespace CloverPitAllInOne.UI
         private Texture2D _texWindowBg;       // フルスクリーン時の最背面窓
         private Texture2D _texBackdrop;       // フルスクリーン時の半透明黒バックドロップ
         private Texture2D _texSidebarBg;      // 左サイドバー
-        private Texture2D _texWhite;          // 無塗りテクスチャの代替（v1.9.0 追加）
+        private Texture2D _texWhite;          // 無塗りテクスチャの代替
         private Texture2D _texCardBg;
         private Texture2D _texHeaderBg;
         private Texture2D _texSafeBarBg;
-        private Texture2D _texQolBannerBg;    // v1.5.13 カテゴリ識別帯(QOL)
-        private Texture2D _texMildBannerBg;   // v1.5.13 カテゴリ識別帯(橙)
-        private Texture2D _texHeavyBannerBg;  // v1.5.13 カテゴリ識別帯(赤)
-        private Texture2D _texTooltipBg;      // v1.5.13 ツールチップ詳細欄(常時表示)
+        private Texture2D _texQolBannerBg;    // カテゴリ識別帯(QOL)
+        private Texture2D _texMildBannerBg;   // カテゴリ識別帯(橙)
+        private Texture2D _texHeavyBannerBg;  // カテゴリ識別帯(赤)
+        private Texture2D _texTooltipBg;      // ツールチップ詳細欄(常時表示)
         private Texture2D _texTabNormal;
         private Texture2D _texTabHover;
         private Texture2D _texTabActive;
-        private Texture2D _texTabAccentBar;   // v1.6.1 サイドバーの有効タブの左アクセントバー
-        private Texture2D _texSubTabBarBg;    // v1.6.1 右ペインのサブタブ行の土台
-        private Texture2D _texSubTabNormal;   // v1.6.1 サブタブ(未選択)
-        private Texture2D _texSubTabActive;   // v1.6.1 サブタブ(選択中)
+        private Texture2D _texTabAccentBar;   // サイドバーの有効タブの左アクセントバー
+        private Texture2D _texSubTabBarBg;    // 右ペインのサブタブ行の土台
+        private Texture2D _texSubTabNormal;   // サブタブ(未選択)
+        private Texture2D _texSubTabActive;   // サブタブ(選択中)
         private Texture2D _texButtonNormal;
         private Texture2D _texButtonHover;
         private Texture2D _texButtonActive;
         private Texture2D _texPrimaryBtnNormal;
         private Texture2D _texPrimaryBtnHover;
-        private Texture2D _texPresetTestNormal; // v1.9.11 テスト用プリセット(紫)
+        private Texture2D _texPresetTestNormal; // テスト用プリセット(紫)
         private Texture2D _texPresetTestHover;
         private Texture2D _texDangerNormal;
         private Texture2D _texDangerHover;
-        private Texture2D _texCloseNormal;    // v1.9.16 ×ボタン(赤)
-        private Texture2D _texCloseHover;     // v1.9.16 ×ボタン(赤)ホバー
-        private Texture2D _texSeparator;      // v1.5.15 内容領域内の区切り線
-        private Texture2D _texSubSeparator;   // v1.5.15 カード内の区切り線
+        private Texture2D _texCloseNormal;    // ×ボタン(赤)
+        private Texture2D _texCloseHover;     // ×ボタン(赤)ホバー
+        private Texture2D _texSeparator;      // 内容領域内の区切り線
+        private Texture2D _texSubSeparator;   // カード内の区切り線
         private Texture2D _texStatusBg;
-        private Texture2D _texInputBg;        // v1.6.0 TextField の土台
+        private Texture2D _texInputBg;        // TextField の土台
         /// <summary>
         /// Rebuilt together by EnsureStyles when the font size or language changes. Many of them
         /// point at the textures above, so EnsureTextures must run before any style is built.
@@ -226,19 +226,19 @@ namespace CloverPitAllInOne.UI
         private GUIStyle _titleStyle;
         private GUIStyle _subtitleStyle;
         private GUIStyle _safeBarStyle;
-        private GUIStyle _qolBannerStyle;     // v1.5.13
-        private GUIStyle _mildBannerStyle;    // v1.5.13
-        private GUIStyle _heavyBannerStyle;   // v1.5.13
-        private GUIStyle _tooltipBoxStyle;    // v1.5.13
+        private GUIStyle _qolBannerStyle;
+        private GUIStyle _mildBannerStyle;
+        private GUIStyle _heavyBannerStyle;
+        private GUIStyle _tooltipBoxStyle;
         private GUIStyle _categoryHeaderStyle;
         private GUIStyle _cardStyle;
-        private GUIStyle _subTabBarStyle;     // v1.6.1
-        private GUIStyle _subTabNormalStyle;  // v1.6.1
-        private GUIStyle _subTabActiveStyle;  // v1.6.1
+        private GUIStyle _subTabBarStyle;
+        private GUIStyle _subTabNormalStyle;
+        private GUIStyle _subTabActiveStyle;
         private GUIStyle _labelStyle;
         private GUIStyle _valueLabelStyle;
         private GUIStyle _mutedLabelStyle;
-        private GUIStyle _badgeStyle;         // v1.6.1 右上のホットキー表示用
+        private GUIStyle _badgeStyle;         // 右上のホットキー表示用
         private GUIStyle _tabNormalStyle;
         private GUIStyle _tabActiveStyle;
         private GUIStyle _sidebarStyle;
@@ -247,14 +247,14 @@ namespace CloverPitAllInOne.UI
         private GUIStyle _sidebarBtnActiveStyle;
         private GUIStyle _buttonStyle;
         private GUIStyle _primaryButtonStyle;
-        private GUIStyle _presetTestButtonStyle; // v1.9.11
+        private GUIStyle _presetTestButtonStyle;
         private GUIStyle _dangerButtonStyle;
         private GUIStyle _selectedOptionStyle;
-        private GUIStyle _closeButtonStyle;   // v1.9.16
+        private GUIStyle _closeButtonStyle;
         private GUIStyle _toggleStyle;
         private GUIStyle _statusBoxStyle;
         private GUIStyle _resizeGripStyle;
-        private GUIStyle _textFieldStyle; // v1.6.0
+        private GUIStyle _textFieldStyle;
 
         /// <summary>
         /// Read in parallel with HeavyCheatHelper.EditableSymbols: entry i is the label of
@@ -578,11 +578,11 @@ namespace CloverPitAllInOne.UI
             _lastSavedWindowH = _windowRect.height;
         }
 
-        // v1.6.1 フルスクリーンモード
+        // フルスクリーンモード
         private bool IsFullScreenMode => ModConfig.MenuFullScreenMode != null && ModConfig.MenuFullScreenMode.Value;
 
         // ──────────────────────────────────────────────
-        // OnGUI（v1.5.2 再構成）
+        // OnGUI
         // ──────────────────────────────────────────────
         private void OnGUI()
         {
@@ -810,7 +810,7 @@ namespace CloverPitAllInOne.UI
             e.Use();
         }
 
-        /// <summary>v1.5.1 サイドバーの選択タブ（不正値なら Home にフォールバック）</summary>
+        /// <summary>サイドバーの選択タブ（不正値なら Home にフォールバック）</summary>
         private SidebarTabDef GetActiveSidebarTab()
         {
             // Defaults to Home while config is unbound. An id not found in AvailableTabs is
@@ -989,7 +989,7 @@ namespace CloverPitAllInOne.UI
                     }
                 }
 
-                // v1.6.1 有効タブの左側にアクセントバー
+                // 有効タブの左側にアクセントバー
                 if (active && Event.current.type == EventType.Repaint && _texTabAccentBar != null)
                 {
                     // GetLastRect only holds the real button position after layout, so the accent
@@ -1219,7 +1219,7 @@ namespace CloverPitAllInOne.UI
             GUILayout.EndHorizontal();
         }
 
-        /// <summary>v1.5.1 下部の詳細説明欄（常時表示・ホバー時のみ内容更新）</summary>
+        /// <summary>下部の詳細説明欄（常時表示・ホバー時のみ内容更新）</summary>
         private void DrawTooltipDetailBar()
         {
             // Drawn with a minimum height of 34 units whether or not anything is hovered, so the
@@ -2264,7 +2264,7 @@ namespace CloverPitAllInOne.UI
             GUILayout.Space(3f);
         }
 
-        /// <summary>v1.5.15 カード内部で使う区切り線</summary>
+        /// <summary>カード内部で使う区切り線</summary>
         private void DrawSubSeparator()
         {
             GUILayout.Space(2f);
@@ -2343,7 +2343,7 @@ namespace CloverPitAllInOne.UI
             };
             SetAllStateBackgrounds(_safeBarStyle, _texSafeBarBg, new Color(0.55f, 0.98f, 0.72f));
 
-            // ── v1.6.1 カテゴリ識別帯（QOL / Mild=橙 / Heavy=赤）──
+            // ── カテゴリ識別帯（QOL / Mild=橙 / Heavy=赤）──
             _qolBannerStyle   = CreateBannerStyle(uiFont, uiFontSize, _texQolBannerBg, new Color(0.62f, 0.92f, 1.00f));
             _mildBannerStyle  = CreateBannerStyle(uiFont, uiFontSize, _texMildBannerBg, new Color(1.00f, 0.88f, 0.56f));
             _heavyBannerStyle = CreateBannerStyle(uiFont, uiFontSize, _texHeavyBannerBg, new Color(1.00f, 0.66f, 0.68f));
@@ -2380,7 +2380,7 @@ namespace CloverPitAllInOne.UI
             };
             SetAllStateBackgrounds(_cardStyle, _texCardBg, Color.white);
 
-            // v1.6.1 サブタブ行
+            // サブタブ行
             _subTabBarStyle = new GUIStyle(GUI.skin.box)
             {
                 padding = new RectOffset(5, 5, 3, 3),
@@ -2388,7 +2388,7 @@ namespace CloverPitAllInOne.UI
             };
             SetAllStateBackgrounds(_subTabBarStyle, _texSubTabBarBg, Color.white);
 
-            // v1.6.1 SubTabNormal: 落ち着いた灰青 / SubTabActive: 落ち着いたアクセント青
+            // SubTabNormal: 落ち着いた灰青 / SubTabActive: 落ち着いたアクセント青
             _subTabNormalStyle = new GUIStyle(GUI.skin.button)
             {
                 font = uiFont,
@@ -2441,7 +2441,7 @@ namespace CloverPitAllInOne.UI
             };
             _mutedLabelStyle.normal.textColor = new Color(0.7f, 0.76f, 0.85f);
 
-            // ── v1.6.1 右上の案内バッジ ──
+            // ── 右上の案内バッジ ──
             _badgeStyle = new GUIStyle(GUI.skin.box)
             {
                 font = uiFont,
@@ -2472,7 +2472,7 @@ namespace CloverPitAllInOne.UI
             };
             SetAllStateBackgrounds(_tabActiveStyle, _texTabActive, Color.white);
 
-            // v1.6.1 左サイドバー: タイトル + アクセントバー付きボタン
+            // 左サイドバー: タイトル + アクセントバー付きボタン
             _sidebarStyle = new GUIStyle(GUI.skin.box)
             {
                 padding = new RectOffset(8, 8, 8, 8),
@@ -2541,7 +2541,7 @@ namespace CloverPitAllInOne.UI
             _primaryButtonStyle.active.background = _texTabActive;
             _primaryButtonStyle.active.textColor = Color.white;
 
-            // v1.9.11「テスト用プリセット」(紫系)
+            // 「テスト用プリセット」(紫系)
             _presetTestButtonStyle = new GUIStyle(_primaryButtonStyle);
             // Copied from the primary style, so font and text colors carry over and only the
             // backgrounds change.
@@ -2568,7 +2568,7 @@ namespace CloverPitAllInOne.UI
             };
             SetAllStateBackgrounds(_selectedOptionStyle, _texTabActive, Color.white);
 
-            // v1.9.16 ×ボタン（赤テクスチャ）
+            // ×ボタン（赤テクスチャ）
             _closeButtonStyle = new GUIStyle(_buttonStyle)
             {
                 fontSize = uiFontSize + 2,
@@ -2628,7 +2628,7 @@ namespace CloverPitAllInOne.UI
             _stylesInitialized = true;
         }
 
-        /// <summary>v1.6.1 カテゴリ識別帯用の GUIStyle（bg を全状態に同じテクスチャとして適用）</summary>
+        /// <summary>カテゴリ識別帯用の GUIStyle（bg を全状態に同じテクスチャとして適用）</summary>
         private static GUIStyle CreateBannerStyle(Font uiFont, int fontSize, Texture2D bg, Color textColor)
         {
             // Text is two sizes smaller than body text but never below 10, and word wrap lets long
@@ -2686,7 +2686,7 @@ namespace CloverPitAllInOne.UI
             _texCloseNormal  = CreateSolidTexture(new Color(0.550f, 0.180f, 0.220f, 0.92f));  // ×ボタン（赤）
             _texCloseHover   = CreateSolidTexture(new Color(0.760f, 0.240f, 0.280f, 0.98f));  // ×ボタン（赤）ホバー
             _texSeparator    = CreateSolidTexture(new Color(0.360f, 0.440f, 0.580f, 0.70f));
-            _texSubSeparator = CreateSolidTexture(new Color(0.320f, 0.400f, 0.540f, 0.48f)); // v1.5.15 カード内区切り線
+            _texSubSeparator = CreateSolidTexture(new Color(0.320f, 0.400f, 0.540f, 0.48f)); // カード内区切り線
             _texStatusBg     = CreateSolidTexture(new Color(0.100f, 0.280f, 0.200f, 0.90f));
             _texInputBg      = CreateSolidTexture(new Color(0.060f, 0.080f, 0.120f, 0.96f));
         }
