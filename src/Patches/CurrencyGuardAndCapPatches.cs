@@ -122,7 +122,7 @@ namespace CloverPitAllInOne.Patches
                         if (value < 0) value = 0;
                         // The ceiling sits just below long.MaxValue (about 9.22e18); for example
                         // -5 becomes 0 and long.MaxValue becomes 9_000_000_000_000_000_000.
-                        if (value > 9_000_000_000_000_000_000L) value = 9_000_000_000_000_000_000L;
+                        if (value > FunAndCapHelper.SafeMaxTickets) value = FunAndCapHelper.SafeMaxTickets;
                     }
                 }
                 catch (Exception ex) { Plugin.Log?.LogError("[CurrencyGuard] TicketsSet: " + ex); }
@@ -150,12 +150,12 @@ namespace CloverPitAllInOne.Patches
                     // Summing as BigInteger keeps current + value from wrapping around when both
                     // are near the long limits.
                     BigInteger projected = (BigInteger)current + (BigInteger)value;
-                    if (projected > 9_000_000_000_000_000_000L)
+                    if (projected > FunAndCapHelper.SafeMaxTickets)
                     {
                         // Example: current 8_999_999_999_999_999_000 plus 5000 projects past the
                         // ceiling, so value becomes 1000; if current already exceeds the ceiling,
                         // Max makes the amount 0.
-                        value = System.Math.Max(0L, 9_000_000_000_000_000_000L - current);
+                        value = System.Math.Max(0L, FunAndCapHelper.SafeMaxTickets - current);
                     }
                     else if (projected < 0L)
                     {
@@ -186,7 +186,7 @@ namespace CloverPitAllInOne.Patches
                     if (GameplayData.Instance == null) return;
 
                     // If unlockCaps is enabled, allow values above 100 up to 10000
-                    float maxAllowed = unlockCaps ? 10000f : 100f;
+                    float maxAllowed = unlockCaps ? FunAndCapHelper.SafeMaxUnlockedInterestRate : 100f;
                     // Bounds are 0 and maxAllowed, so with caps unlocked a requested rate such as
                     // 250 can stand.
                     float clamped = FunAndCapHelper.SanitizeFloat(value, 7f, 0f, maxAllowed, "InterestRate");
@@ -221,7 +221,7 @@ namespace CloverPitAllInOne.Patches
                         // getter's result alone.
                         float raw = InterestRateFieldRef.Invoke(GameplayData.Instance);
                         if (raw > 100f && !float.IsNaN(raw) && !float.IsInfinity(raw))
-                            __result = UnityEngine.Mathf.Clamp(raw, 0f, 10000f);
+                            __result = UnityEngine.Mathf.Clamp(raw, 0f, FunAndCapHelper.SafeMaxUnlockedInterestRate);
                     }
                     if (overflowGuard)
                     {
@@ -229,7 +229,7 @@ namespace CloverPitAllInOne.Patches
                         // above the ceiling is not touched here.
                         if (float.IsNaN(__result) || float.IsInfinity(__result) || __result < 0f)
                         {
-                            __result = FunAndCapHelper.SanitizeFloat(__result, 7f, 0f, unlockCaps ? 10000f : 100f, "InterestRate");
+                            __result = FunAndCapHelper.SanitizeFloat(__result, 7f, 0f, unlockCaps ? FunAndCapHelper.SafeMaxUnlockedInterestRate : 100f, "InterestRate");
                         }
                     }
                 }

@@ -1910,7 +1910,7 @@ namespace CloverPitAllInOne.UI
                 if (GUILayout.Button(Localization.T("p3.cap.btn_c100"), _buttonStyle, GUILayout.Height(24f))) { SetStatus(FunAndCapHelper.SetMaxSafeCoins(100), 3.5f); }
                 if (GUILayout.Button(Localization.T("p3.cap.btn_c300"), _primaryButtonStyle, GUILayout.Height(24f))) { SetStatus(FunAndCapHelper.SetMaxSafeCoins(300), 3.5f); }
                 if (GUILayout.Button(Localization.T("p3.cap.btn_t14"), _buttonStyle, GUILayout.Height(24f))) { SetStatus(FunAndCapHelper.SetMaxSafeTickets(100000000000000L), 3.5f); }
-                if (GUILayout.Button(Localization.T("p3.cap.btn_tmax"), _primaryButtonStyle, GUILayout.Height(24f))) { SetStatus(FunAndCapHelper.SetMaxSafeTickets(9000000000000000000L), 3.5f); }
+                if (GUILayout.Button(Localization.T("p3.cap.btn_tmax"), _primaryButtonStyle, GUILayout.Height(24f))) { SetStatus(FunAndCapHelper.SetMaxSafeTickets(FunAndCapHelper.SafeMaxTickets), 3.5f); }
                 GUILayout.EndHorizontal();
 
                 GUILayout.Space(3f);
