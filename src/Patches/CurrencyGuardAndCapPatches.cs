@@ -149,7 +149,7 @@ namespace CloverPitAllInOne.Patches
                     long current = GameplayData.CloverTicketsGet();
                     // Summing as BigInteger keeps current + value from wrapping around when both
                     // are near the long limits.
-                    BigInteger projected = (BigInteger)current + (BigInteger)value;
+                    BigInteger projected = (BigInteger)current + value;
                     if (projected > FunAndCapHelper.SafeMaxTickets)
                     {
                         // Example: current 8_999_999_999_999_999_000 plus 5000 projects past the
