@@ -214,12 +214,12 @@ internal static class PlayerMoveAndFunPatches
                     return;
                 }
 
-                bool funJumpEnabled = (ModConfig.FunJumpEnabled != null && ModConfig.FunJumpEnabled.Value) ||
-                                      (ModConfig.LowGravityEnabled != null && ModConfig.LowGravityEnabled.Value);
+                bool jumpOrLowGravity = (ModConfig.FunJumpEnabled != null && ModConfig.FunJumpEnabled.Value) ||
+                                        (ModConfig.LowGravityEnabled != null && ModConfig.LowGravityEnabled.Value);
 
                 // While either option is on, Y is pinned to base plus jump height. Otherwise the
                 // base follows the camera each frame, so the next jump starts from its current Y.
-                if (_virtualJumpHeight > 0.0001f || funJumpEnabled)
+                if (_virtualJumpHeight > 0.0001f || jumpOrLowGravity)
                 {
                     Vector3 pos = CameraController.instance.freeCamTransform.position;
                     pos.y = _baseCamY + _virtualJumpHeight;

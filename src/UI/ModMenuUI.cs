@@ -494,8 +494,8 @@ namespace CloverPitAllInOne.UI
 
             // Size falls back to 740x660 only while the config entries are unbound. Otherwise the
             // stored size is used as-is, and OnGUI clamps it later.
-            float defaultWidth = ModConfig.WindowWidth != null ? ModConfig.WindowWidth.Value : 740f;
-            float defaultHeight = ModConfig.WindowHeight != null ? ModConfig.WindowHeight.Value : 660f;
+            float width = ModConfig.WindowWidth != null ? ModConfig.WindowWidth.Value : 740f;
+            float height = ModConfig.WindowHeight != null ? ModConfig.WindowHeight.Value : 660f;
 
             float x = ModConfig.WindowX != null ? ModConfig.WindowX.Value : -1f;
             float y = ModConfig.WindowY != null ? ModConfig.WindowY.Value : -1f;
@@ -504,15 +504,15 @@ namespace CloverPitAllInOne.UI
             // position is never used.
             if (x < 0f || y < 0f)
             {
-                x = Mathf.Max(20f, (screenWidth - defaultWidth) * 0.5f);
-                y = Mathf.Max(20f, (screenHeight - defaultHeight) * 0.5f);
+                x = Mathf.Max(20f, (screenWidth - width) * 0.5f);
+                y = Mathf.Max(20f, (screenHeight - height) * 0.5f);
             }
 
-            _windowRect = new Rect(x, y, defaultWidth, defaultHeight);
+            _windowRect = new Rect(x, y, width, height);
             // Seeding the last-saved values with the loaded rect stops the first close or MouseUp
             // from writing identical values back to config.
             _lastSavedWindowX = x; _lastSavedWindowY = y;
-            _lastSavedWindowW = defaultWidth; _lastSavedWindowH = defaultHeight;
+            _lastSavedWindowW = width; _lastSavedWindowH = height;
             _windowInitialized = true;
         }
 
