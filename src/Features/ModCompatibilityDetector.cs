@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using BepInEx;
 using BepInEx.Bootstrap;
-using UnityEngine;
 
 namespace CloverPitAllInOne.Features
 {

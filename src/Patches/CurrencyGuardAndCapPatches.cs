@@ -10,9 +10,7 @@
  */
 using System;
 using System.Numerics;
-using BepInEx;
 using HarmonyLib;
-using UnityEngine;
 using TMPro;
 using CloverPitAllInOne.Features;
 using CloverPitAllInOne.Config;

@@ -5,7 +5,6 @@
  * patches leave the game unchanged.
  */
 using HarmonyLib;
-using UnityEngine;
 using CloverPitAllInOne.Config;
 using CloverPitAllInOne.Features;
 

@@ -9,7 +9,6 @@
  */
 using System;
 using System.Collections.Generic;
-using BepInEx;
 using HarmonyLib;
 using CloverPitAllInOne.Features;
 using CloverPitAllInOne.Config;

@@ -3,9 +3,7 @@
  * call.
  */
 using System;
-using CloverPitAllInOne;
 using HarmonyLib;
-using Panik;
 using UnityEngine;
 using CloverPitAllInOne.Features;
 

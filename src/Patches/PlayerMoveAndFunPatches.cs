@@ -7,9 +7,7 @@
  * base.
  */
 using System;
-using CloverPitAllInOne;
 using CloverPitAllInOne.Config;
-using CloverPitAllInOne.Features;
 using CloverPitAllInOne.UI;
 using HarmonyLib;
 using Panik;

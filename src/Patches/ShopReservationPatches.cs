@@ -6,7 +6,6 @@
  */
 using CloverPitAllInOne.Features;
 using HarmonyLib;
-using UnityEngine;
 
 namespace CloverPitAllInOne.Patches
 {

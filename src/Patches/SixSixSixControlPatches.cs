@@ -5,7 +5,6 @@
  * reports -1 for the booked spin unless a force is pending.
  */
 using HarmonyLib;
-using UnityEngine;
 using CloverPitAllInOne.Config;
 using CloverPitAllInOne.Features;
 

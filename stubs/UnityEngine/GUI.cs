@@ -4,7 +4,6 @@
  * EngineHost.Controls, and a control named through EngineHost (click, type, slide) acts in the
  * frame's input pass, as a mouse release on it would.
  */
-using System;
 using System.Globalization;
 
 namespace UnityEngine
