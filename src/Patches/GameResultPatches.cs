@@ -356,7 +356,7 @@ namespace CloverPitAllInOne.Patches
                     // Halving or scaling down can truncate a small debt to 0, so the result is
                     // floored at 1; for example, a debt of 1 halved becomes 0 and is raised back
                     // to 1.
-                    if (__result < 1) __result = new BigInteger(1);
+                    if (__result < 1) __result = BigInteger.One;
                 }
                 catch (Exception ex)
                 {
